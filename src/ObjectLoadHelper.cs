@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+using System.Linq;
+using Godot;
+
+namespace HexagonGameProject.Data.Code
+{
+    public class ObjectLoadHelper
+    {
+        public static string NPCSLimeVillagerKey = "NPC/SlimeVillager";
+        private static string _itemsPath = "Items/";
+
+        public static Item GetItem(string inName, Nation inNation)
+        {
+            return inNation.Map.AssetLibrary.GetItem(inName, inNation);
+        }
+
+        public static void SetSlimeWorkerTypeIcon(string inWorkerType, NPCSlime inSlime)
+        {
+            var tmpWorkerTypes =
+                GameObjectHelper.GetDictionaryFromConfig(ObjectLoadHelper.NPCSLimeVillagerKey,
+                    inSlime.Nation.Map.AssetLibrary);
+
+
+            var tmpIcon = GameObjectHelper.GetStringFromConfig(tmpWorkerTypes, inWorkerType
+                ,
+                "Icon", "");
+            if (!string.IsNullOrEmpty(tmpIcon))
+            {
+                int tmpIconOffsetX = GameObjectHelper.GetIntFromConfig(tmpWorkerTypes,
+                    inWorkerType,
+                    "OffsetX", 0);
+
+                int tmpIconOffsetY = GameObjectHelper.GetIntFromConfig(tmpWorkerTypes,
+                    inWorkerType,
+                    "OffsetY", 0);
+
+                var tmpTexture = ResourceLoader.Load("res://Data/" + tmpIcon) as Texture;
+                var tmpIconIcon = new Sprite
+                {
+                    ZIndex = 1,
+                    Texture = tmpTexture
+                };
+                inSlime.DisplaySprite.AddChild(tmpIconIcon);
+                inSlime.SetWorkerTypeIcon(tmpIconIcon, new Vector2(tmpIconOffsetX, tmpIconOffsetY), inWorkerType);
+                inSlime.UpdateOffset(inSlime.Offset);
+            }
+        }
+
+
+        public static Dictionary<string, Item> LoadItemDictionary(
+            Dictionary<string, Dictionary<string, string>> tmpConfig)
+        {
+            var tmpItemDictionary = new Dictionary<string, Item>();
+
+            foreach (var tmpEntry in tmpConfig)
+            {
+                var tmpItem = new Item()
+                {
+                    Name = tmpEntry.Key,
+                    Path = _itemsPath + tmpEntry.ToString(),
+                    Scale = (float)GameObjectHelper.GetDoubleFromConfig(tmpConfig, tmpEntry.Key, "Scale", 1),
+                    NpcOffsetX = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "NpcOffsetX", 0),
+                    NpcOffsetY = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "NpcOffsetY", 0),
+                    OffsetX = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "TileOffsetX", 0),
+                    OffsetY = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "TileOffsetY", 0),
+                    Type = GameObjectHelper.GetEnumFromConfig<ItemType>(tmpConfig, tmpEntry.Key, "Type",  ItemType.Item),
+
+                    AttackArea = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "AttackArea", 0),
+                    AttackDamage = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "AttackDamage", 0),
+                    AttackRange = GameObjectHelper.GetStringFromConfig(tmpConfig, tmpEntry.Key, "AttackRange", "")
+                };
+
+                // Config Scale is stored as its inverse, so a configured 2 gives 0.5.
+                tmpItem.Scale = 1 / tmpItem.Scale;
+
+                var tmpTexturePath =
+                    GameObjectHelper.GetStringFromConfig(tmpConfig, tmpEntry.Key, "Image", "");
+                if (!string.IsNullOrEmpty(tmpTexturePath))
+                {
+                    tmpItem.BaseTexture = ResourceLoader.Load("res://Data/" + _itemsPath + "/" + tmpTexturePath) as Texture;
+                }
+
+                var tmpItemPile = GameObjectHelper.GetStringFromConfig(tmpConfig, tmpEntry.Key, "Pile", "");
+                var tmpItemList = GameObjectHelper.UnsplitList(tmpItemPile);
+                foreach (var tmpPile in tmpItemList)
+                {
+                    // Entries without a dot still add an empty slot, so they count toward
+                    // capacity.
+                    if (tmpPile.Contains("."))
+                    {
+                        tmpItem.ItemPile.Add(ResourceLoader.Load("res://Data/" + _itemsPath + "/" + tmpPile) as Texture);
+                    }
+                    else
+                    {
+                        tmpItem.ItemPile.Add(null);
+                    }
+                }
+
+                // Stack capacity equals the number of pile entries.
+                tmpItem.MaxCount = tmpItem.ItemPile.Count;
+
+                tmpItemDictionary.Add(tmpEntry.Key, tmpItem);
+            }
+
+            return tmpItemDictionary;
+        }
+
+        public static List<NPCTextureMap> LoadNPCTextureMapList()
+        {
+            var tmpTextureMapList = new List<NPCTextureMap>();
+
+            var tmpVisuals = GameObjectHelper.GetDictionaryFromConfig(ObjectLoadHelper.NPCSLimeVillagerKey, null);
+
+            // Throws if the config has no "visuals" section.
+            var tmpAnimationDict = tmpVisuals["visuals"];
+
+            var tmpTextureMap = new NPCTextureMap();
+            tmpTextureMapList.Add(tmpTextureMap);
+
+            if (tmpAnimationDict.TryGetValue("LeftIdle", out string tmpLeftIdle))
+            {
+                tmpTextureMap.LeftIdle = ResourceLoader.Load("res://Data/" + tmpLeftIdle) as Texture;
+            }
+
+            if (tmpAnimationDict.TryGetValue("RightIdle", out string tmpRightIdle))
+            {
+                tmpTextureMap.RightIdle = ResourceLoader.Load("res://Data/" + tmpRightIdle) as Texture;
+            }
+
+            var tmpWiggleBase =
+                GameObjectHelper.GetStringFromConfig(tmpVisuals, "animation", "WiggleBase", "");
+            if (!string.IsNullOrEmpty(tmpWiggleBase))
+            {
+                tmpTextureMap.WiggleBase = ResourceLoader.Load("res://Data/" + tmpWiggleBase) as Texture;
+            }
+
+            var tmpWiggleUp = GameObjectHelper.GetStringListFromConfig(tmpVisuals, "animation", "WiggleUp");
+            tmpTextureMap.WiggleUp = _loadTexturesWithNumbers(tmpWiggleUp).ToList();
+
+            var tmpWiggleAnimationList =
+                GameObjectHelper.GetStringListFromConfig(tmpVisuals, "animation", "WiggleAnimation");
+            tmpTextureMap.WiggleAnimation = _loadTexturesWithNumbers(tmpWiggleAnimationList).ToList();
+
+            return tmpTextureMapList;
+        }
+
+
+        /// <summary>
+        /// Yields textures in reverse order and empties the given list while enumerating, so the
+        /// caller's list is consumed.
+        /// </summary>
+        private static IEnumerable<Texture> _loadTexturesWithNumbers(List<string> inSourceList)
+
+        {
+            for (int tmpI = inSourceList.Count - 1; tmpI >= 0; tmpI--)
+
+            {
+                var tmpTexturePath = "res://Data/" + inSourceList[tmpI];
+                yield return ResourceLoader.Load(tmpTexturePath) as Texture;
+                inSourceList.Remove(inSourceList[tmpI]);
+            }
+        }
+    }
+}

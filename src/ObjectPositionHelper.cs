@@ -1,0 +1,5 @@
+using Godot;
+
+namespace HexagonGameProject.Data.Code
+{
+}

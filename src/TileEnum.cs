@@ -1,0 +1,16 @@
+using Godot;
+using HexagonGameProject.Data.Code;
+
+namespace HexagonGameProject.Data.Code
+{
+    public enum TileEnum
+    {
+        /// <summary>
+        /// Water is 0, so a default TileEnum is Water.
+        /// </summary>
+        Water = 0,
+        Grass = 1,
+        Dirt = 2,
+        Ore = 3
+    }
+}

@@ -1,0 +1,24 @@
+using Godot;
+using HexagonGameProject.Data.Code.Helper;
+
+namespace HexagonGameProject.Data.Code.UI
+{
+    /// <summary>
+    /// Forwards all input to map panning so the map moves even while this button sits on top.
+    /// </summary>
+    public class MapHandleButton : Godot.Button
+    {
+        private InputHelper _inputHeler;
+
+        public MapHandleButton(InputHelper inInputHelper)
+        {
+            _inputHeler = inInputHelper;
+        }
+        public override void _Input(InputEvent inEvent)
+        {
+            _inputHeler.HandleMapMovementInput(inEvent);
+            base._Input(inEvent);
+        }
+
+    }
+}
