@@ -191,7 +191,7 @@ namespace HexagonGameProject.Data.Code
 		protected Vector2 _getNodeAndUpdateQueue(HashSet<Vector2> inChecked, Queue<Vector2> inCheckQueue)
 		{
 			Vector2 tmpCheckedPosition = inCheckQueue.Dequeue();
-			if (_map.IsPositionValidCell(tmpCheckedPosition.x, tmpCheckedPosition.y) && _map.GetCell(tmpCheckedPosition).BaseTile != TileTypeEnum.ImpassableTile)
+			if (_map.IsPositionValidCell(tmpCheckedPosition.x, tmpCheckedPosition.y) && _map.GetCell(tmpCheckedPosition).BaseTile != TileEnum.None)
 			{
 				foreach (var tmpNewPosition in PathHelper.NeighbourCellList_Spaced(tmpCheckedPosition, _map))
 				{

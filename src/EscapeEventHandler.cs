@@ -30,7 +30,7 @@ namespace HexagonGameProject.Data.Code {
             _checkEmptyAction();
         }
 
-        public static void SetEmptyAction(IEscapeableObject inObject) {
+        public static void SetEmptyAction(IEscapeableObject inObject = null) {
             _emptyAction = inObject;
             _checkEmptyAction();
         }

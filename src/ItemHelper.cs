@@ -13,7 +13,7 @@ namespace HexagonGameProject.Data.Code
         /// Removes one item; at zero the stack is cleared from the tile. An empty stack is not
         /// handled, because ItemStack is read without a null check.
         /// </summary>
-        public static void TakeItemFromStack(GameTileInformation inTile)
+        public static void TakeItemFromStack(this GameTileInformation inTile)
         {
             inTile.ItemStack.Count--;
 

@@ -8,7 +8,7 @@ namespace HexagonGameProject.Data.Code
 		public Texture LeftIdle;
 		public Texture RightIdle;
 		public List<Texture> WiggleAnimation;
-		public List<Texture> WiggleUp;
+		public IList<Texture> WiggleUp;
 		public Texture WiggleBase;
 
 		public void SetTextureForMovement(Sprite inSprite, Vector2 inMovementVector)

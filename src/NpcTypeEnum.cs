@@ -7,4 +7,9 @@ public enum NpcTypeEnum
     Worker = 2,
     Builder = 3,
     Soldier = 4,
+    /// <summary>
+    /// A slime that picked up a tool is a builder, one with a weapon a soldier.
+    /// </summary>
+    Tool = Builder,
+    Weapon = Soldier,
 }

@@ -50,7 +50,7 @@ namespace HexagonGameProject.Data.Code.UI
                 MapSeed = new Random().Next()
             });
 
-            GameWorldCreationHelper.AddWorldObjects(_backgroundMap.Map, GameWorldCreationHelper.CalculateNoiseFactor(new Model.NewGameSettings(150, 100, 0)));
+            GameWorldCreationHelper.AddWorldObjects(_backgroundMap.Map, GameWorldCreationHelper.CalculateNoiseFactor(new NewGameSettings(150, 100, 0)));
         }
 
         private void _addNewGameWithSizeButton(int inWidth, int inHeight, int inPos)
