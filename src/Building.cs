@@ -479,8 +479,9 @@ namespace HexagonGameProject.Data.Code
         public Vector2 GetAbsolutePositionToBuilding(Vector2 inRelativePosition)
         {
             int additional = 0;
-            // Reverses the stagger shift by subtracting one instead of adding it.
-            if ((Position.y + inRelativePosition.y) % 2 == 0 && inRelativePosition.y % 2 != 0)
+            // Takes an absolute cell: reverses the stagger shift of GetRelativePositionToBuilding by
+            // subtracting one where that adds one.
+            if (inRelativePosition.y % 2 == 0 && (inRelativePosition.y - Position.y) % 2 != 0)
             {
                 additional--;
             }

@@ -41,10 +41,11 @@ namespace HexagonGameProject.Data.Code {
     }
     
     /// <summary>
-    /// Log messages are currently accepted but not shown anywhere.
+    /// Raises LogEvent for messages without a nation or of the host nation.
     /// </summary>
     public void Log(string inMessage, Nation inNation = null) {
       if (inNation == null || inNation.IsHostNation()) {
+        LogEvent?.Invoke(inMessage);
       }
     }
 

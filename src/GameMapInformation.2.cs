@@ -326,8 +326,9 @@ namespace HexagonGameProject.Data.Code
 		{
 			if (AddToStack)
 				return inItem == null ? _lockCount < 1 : inItem.AmountToFull() > _lockCount;
-			// For a removal, the pile must hold more items than are already reserved for taking.
-			return inItem != null && inItem.Count > _lockCount;
+			// For a removal, the pile must hold more items than are already reserved for taking;
+			// removal locks count downward, so the reservations are -_lockCount.
+			return inItem != null && inItem.Count > -_lockCount;
 		}
 
 

@@ -40,6 +40,13 @@ namespace HexagonGameProject.Data.Code
 
         public static float Generate(float x, float y)
         {
+            // A second, finer octave adds small hills and hollows to the broad shapes; the sum is
+            // stretched so that nearly all values lie within -1..1.
+            return (_gradientNoise(x, y) + 0.5f * _gradientNoise(x * 2 + 17.3f, y * 2 + 31.7f)) * 1.47f;
+        }
+
+        private static float _gradientNoise(float x, float y)
+        {
             int tmpX = (int)Math.Floor(x) & 255;
             int tmpY = (int)Math.Floor(y) & 255;
             float tmpFracX = x - (float)Math.Floor(x);
@@ -52,8 +59,7 @@ namespace HexagonGameProject.Data.Code
 
             float tmpBottom = _lerp(_gradient(_permutation[tmpA], tmpFracX, tmpFracY), _gradient(_permutation[tmpB], tmpFracX - 1, tmpFracY), tmpFadeX);
             float tmpTop = _lerp(_gradient(_permutation[tmpA + 1], tmpFracX, tmpFracY - 1), _gradient(_permutation[tmpB + 1], tmpFracX - 1, tmpFracY - 1), tmpFadeX);
-            // Plain gradient noise stays within about ±0.71, so it is stretched to about ±1.
-            return _lerp(tmpBottom, tmpTop, tmpFadeY) * 1.41f;
+            return _lerp(tmpBottom, tmpTop, tmpFadeY);
         }
 
         private static float _fade(float inT)

@@ -276,7 +276,7 @@ namespace HexagonGameProject.Data.Code
         /**
          *  Gameinformation - Overlay ein-/ausschalten
          */
-        public void ToggleGameStatistics(Button inSender)
+        public void ToggleGameStatistics(Control inSender)
         {
             // Pressing the same button again closes its panel; any other open bottom-right panel
             // is closed first, so only one is ever shown.
@@ -302,7 +302,7 @@ namespace HexagonGameProject.Data.Code
         /**
          *  Itemstatistik - Overlay ein-/ausschalten
          */
-        public void ToggleItemStatistics(Button inSender)
+        public void ToggleItemStatistics(Control inSender)
         {
             if (this._gameItemUsageStatisticsInfoPanel != null)
             {
@@ -406,7 +406,8 @@ namespace HexagonGameProject.Data.Code
             // Speed 0 means paused; any other speed removes the label.
             if(inSpeed == 0.0f)
             {
-                // Adds a new label on every zero-speed call without freeing the old one.
+                // The label shown is freed first, so only one pause label is ever on screen.
+                this.GamePausedLayer?.QueueFree();
                 this.GamePausedLayer = new Label();
                 this.GamePausedLayer.Text = Settings.Get().GetLanguageText("GamePaused");
                 this._updatePauseTextPosition();
@@ -439,7 +440,7 @@ namespace HexagonGameProject.Data.Code
     {
         public Building Building;
         public GameMapInformation Map;
-        public Action<Button> Action;
+        public Action<BaseButton> Action;
 
         /**
          * Einblendung des Gebäude-ClickInformation-Overlay
@@ -467,7 +468,7 @@ namespace HexagonGameProject.Data.Code
         /**
          * Aufruf des Befehls #ToggleGameStatistics aus #InGameOverlayState
          */
-        public void ToggleGameInfo(Button inSender)
+        public void ToggleGameInfo(Control inSender)
         {
             this.Map.Menu.ToggleGameStatistics(inSender);
         }
@@ -475,7 +476,7 @@ namespace HexagonGameProject.Data.Code
         /**
          * Aufruf des Befehls #ToggleItemStatistics aus #InGameOverlayState
          */
-        public void ToggleItemInfo(Button inSender)
+        public void ToggleItemInfo(Control inSender)
         {
             this.Map.Menu.ToggleItemStatistics(inSender);
         }
@@ -486,7 +487,7 @@ namespace HexagonGameProject.Data.Code
             inParentNode.GetTree().ChangeScene("res://Menu/Game_SlimeVillage.tscn");
         }
 
-        public void CallAction(Button inSender)
+        public void CallAction(BaseButton inSender)
         {
             // Target of the "pressed" signal connected in SetPressedAction.
             this.Action(inSender);

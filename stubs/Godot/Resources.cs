@@ -96,10 +96,14 @@ namespace Godot
             return new Vector2(GetWidth(), GetHeight());
         }
 
+        /// <summary>
+        /// A placeholder's pixels are plain white.
+        /// </summary>
         public virtual Image GetData()
         {
             var tmpImage = new Image();
             tmpImage.Create(GetWidth(), GetHeight(), false, Image.Format.Rgba8);
+            System.Array.Fill(tmpImage.Pixels, new Color(1, 1, 1));
             return tmpImage;
         }
     }

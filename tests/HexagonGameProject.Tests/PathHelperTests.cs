@@ -130,7 +130,7 @@ namespace HexagonGameProject.Tests
             Noise.Seed = 42;
             Assert.Equal(tmpFirst, Enumerable.Range(0, 400).Select(i => Noise.Generate(i % 20 / 3f, i / 20 / 3f)));
             Assert.NotEqual(tmpFirst, tmpOther);
-            Assert.All(tmpFirst, inValue => Assert.InRange(inValue, -1.5f, 1.5f));
+            Assert.All(tmpFirst, inValue => Assert.InRange(inValue, -2f, 2f));
             // Smooth: close points give close values.
             Assert.InRange(Noise.Generate(1.50f, 2.25f) - Noise.Generate(1.51f, 2.25f), -0.1f, 0.1f);
         }
