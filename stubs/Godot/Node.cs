@@ -195,7 +195,7 @@ namespace Godot
         internal Node CurrentScene;
         private string _pendingScene;
         private readonly Queue<DateTime> _frameTimes = new Queue<DateTime>();
-        private static readonly Dictionary<(Type, string), bool> _overrides = new Dictionary<(Type, string), bool>();
+        private static readonly Dictionary<(Type, string), bool> _overrideCache = new Dictionary<(Type, string), bool>();
 
         /// <summary>
         /// Errors raised by the game's callbacks; like the engine, a failing callback is reported and
@@ -238,13 +238,17 @@ namespace Godot
             }
         }
 
-        private static bool _overrides_(Node inNode, string inMethod)
+        /// <summary>
+        /// Whether the node's script overrides the callback; others are not called, which keeps the
+        /// thousands of map sprites out of each frame.
+        /// </summary>
+        private static bool _overrides(Node inNode, string inMethod)
         {
             var tmpKey = (inNode.GetType(), inMethod);
-            if (!_overrides.TryGetValue(tmpKey, out var tmpResult))
+            if (!_overrideCache.TryGetValue(tmpKey, out var tmpResult))
             {
                 tmpResult = inNode.GetType().GetMethods().Any(inItem => inItem.Name == inMethod && inItem.DeclaringType != typeof(Node));
-                _overrides[tmpKey] = tmpResult;
+                _overrideCache[tmpKey] = tmpResult;
             }
             return tmpResult;
         }
@@ -258,7 +262,7 @@ namespace Godot
 
         internal void Frame(float inDelta)
         {
-            foreach (var tmpNode in NodesInTreeOrder().Where(inItem => _overrides_(inItem, "_Process")))
+            foreach (var tmpNode in NodesInTreeOrder().Where(inItem => _overrides(inItem, "_Process")))
             {
                 if (tmpNode.IsInsideTree && !tmpNode.IsFreed)
                     Guard(() => tmpNode._Process(inDelta));
@@ -288,7 +292,7 @@ namespace Godot
                 Root.MousePosition = tmpMouse.Position;
             var tmpNodes = NodesInTreeOrder();
             tmpNodes.Reverse();
-            foreach (var tmpNode in tmpNodes.Where(inItem => _overrides_(inItem, "_Input")))
+            foreach (var tmpNode in tmpNodes.Where(inItem => _overrides(inItem, "_Input")))
             {
                 if (tmpNode.IsInsideTree && !tmpNode.IsFreed)
                     Guard(() => tmpNode._Input(inEvent));
@@ -298,7 +302,7 @@ namespace Godot
                 Guard(() => inGuiTarget.GuiInput(inEvent));
                 return;
             }
-            foreach (var tmpNode in tmpNodes.Where(inItem => _overrides_(inItem, "_UnhandledInput")))
+            foreach (var tmpNode in tmpNodes.Where(inItem => _overrides(inItem, "_UnhandledInput")))
             {
                 if (tmpNode.IsInsideTree && !tmpNode.IsFreed)
                     Guard(() => tmpNode._UnhandledInput(inEvent));

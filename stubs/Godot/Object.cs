@@ -14,7 +14,6 @@ namespace Godot
     public enum Error
     {
         Ok = 0,
-        Failed = 1,
         FileNotFound = 7,
         ParseError = 43
     }
