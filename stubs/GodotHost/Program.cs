@@ -15,8 +15,8 @@ namespace GodotHost
             if (inGameRoot != null)
                 ResourceLoader.Root = inGameRoot;
             PackedScene.Builder = Scenes.Build;
-            OS.WindowSize = new Vector2(1024, 600);
             var tmpTree = new SceneTree();
+            OS.WindowSize = new Vector2(1024, 600);
             tmpTree.Guard(() => tmpTree.SetScene(Scenes.MainMenu));
             return tmpTree;
         }
