@@ -79,8 +79,6 @@ namespace Godot
             Wide = 15
         }
 
-        internal readonly Dictionary<string, Font> FontOverrides = new Dictionary<string, Font>();
-
         public Vector2 RectPosition { get; set; }
         public Vector2 RectSize { get; set; }
         public Vector2 RectMinSize { get; set; }
@@ -94,9 +92,11 @@ namespace Godot
             RectSize = size;
         }
 
+        /// <summary>
+        /// Nothing is drawn, so the font is not kept.
+        /// </summary>
         public void AddFontOverride(string name, Font font)
         {
-            FontOverrides[name] = font;
         }
 
         /// <summary>
