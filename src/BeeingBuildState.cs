@@ -95,9 +95,10 @@ namespace HexagonGameProject.Data.Code
 
       // Time advances once per builder, so with no builders it never moves. The +0.1 lets elapsed
       // pass the limit; without it a single builder would stop exactly on it, and the strict check
-      // above would never take the next item. Example: limit 1.0, elapsed 0.95, delta 0.5 gives a
-      // step of 0.15 per builder.
-      _elapsedTime                                       += Math.Min(inDelta, _maxBuildingProgress-_elapsedTime+0.1f) * _builderList.Count;
+      // above would never take the next item. The cap holds for all builders together, so elapsed
+      // never runs more than 0.1 past the limit. Example: limit 1.0, elapsed 0.95, delta 0.5 gives
+      // a step of 0.15.
+      _elapsedTime                                       += Math.Min(inDelta * _builderList.Count, _maxBuildingProgress-_elapsedTime+0.1f);
 
       // Finishing needs both the full time and every item used.
       if (_buildingTime < _elapsedTime  && UsedItemList.Count == _totalItemCount)
@@ -303,10 +304,10 @@ namespace HexagonGameProject.Data.Code
 
       for (int tmpTotalHeightRun = inBuilding.BaseTexture.GetHeight(), tmpHeightRun = 0; tmpHeightRun < tmpTotalHeightRun; tmpHeightRun++ )
       {
-        if (tmpPixelBlanking < 0)
+        if (tmpPixelBlanking <= 0)
         break;
 
-        for (int tmpWidthRun = inBuilding.BaseTexture.GetWidth() - 1; tmpWidthRun > 0; tmpWidthRun--)
+        for (int tmpWidthRun = inBuilding.BaseTexture.GetWidth() - 1; tmpWidthRun >= 0; tmpWidthRun--)
         {
           tmpPixelBlanking--;
           tmpImageOriginal.SetPixel(tmpWidthRun, tmpHeightRun, tmpColorBlanking);

@@ -415,6 +415,13 @@ namespace HexagonGameProject.Data.Code
 		{
 			var tmpEvents = GameEventHandler.Get();
 
+			// A loaded nation sets up again, so the inventory it replaces stops listening first.
+			if (_inventar != null)
+			{
+				tmpEvents.ItemCreatedEvent -= _inventar.ItemCreated;
+				tmpEvents.ItemUsedEvent -= _inventar.ItemRemoved;
+				tmpEvents.ItemConsumedInTempleEvent -= _inventar.ItemRemoved;
+			}
 			_inventar = new NationMaterialInventar(this);
 			tmpEvents.ItemCreatedEvent += _inventar.ItemCreated;
 			tmpEvents.ItemUsedEvent += _inventar.ItemRemoved;
@@ -633,8 +640,8 @@ namespace HexagonGameProject.Data.Code
 			foreach (var tmpAction in tmpActionList)
 				tmpAction();
 			
-			// This runs again after loading, creating a fresh inventory and subscribing its
-			// handlers on the global events once more.
+			// This runs again after loading: the old inventory is released and a fresh one takes
+			// its place on the global events.
 			_setUpNation();
 		}
 
@@ -648,7 +655,7 @@ namespace HexagonGameProject.Data.Code
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return NationId.GetHashCode();
 		}
 	}
 }

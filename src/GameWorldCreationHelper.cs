@@ -20,11 +20,13 @@ namespace HexagonGameProject.Data.Code
 
             // determine start-position for the main-nation
             Random tmpRandom = new Random();
-            // The main nation's result is used without a null check, so its search is assumed to
-            // succeed; its larger spacing (factor / 1.6 against / 2.1 for the others) keeps
-            // computer nations further from it.
-            Tuple<Vector2, int> tmpMainStartPosition = GetNextNationStartPosition(tmpNationStartPositionList, inMap,
-                                                                                  (int)(tmpPerlineNoiseFactor / 1.6f), tmpRandom.Next);
+            // The main nation needs a start, so its search is repeated until one lands on land;
+            // its larger spacing (factor / 1.6 against / 2.1 for the others) keeps computer
+            // nations further from it.
+            Tuple<Vector2, int> tmpMainStartPosition = null;
+            while (tmpMainStartPosition == null)
+                tmpMainStartPosition = GetNextNationStartPosition(tmpNationStartPositionList, inMap,
+                                                                  (int)(tmpPerlineNoiseFactor / 1.6f), tmpRandom.Next);
             tmpNationStartPositionList.Add(tmpMainStartPosition);
             if (inWorld != null)
             {
@@ -481,8 +483,8 @@ namespace HexagonGameProject.Data.Code
             if (tmpResultGroup != null)
             {
                 inCell.BaseTile = tmpResultGroup.Key;
-                // The display tile, not the new base tile, is sent to the tile map here; the
-                // border pass later overwrites display tiles for changed areas.
+                // No display tile is set before the border pass, so DisplayTile gives the new base
+                // tile here; the border pass later overwrites display tiles for changed areas.
                 _setTileMapCell(inMap, inCell.x, inCell.y, inCell.DisplayTile);
             }
         }

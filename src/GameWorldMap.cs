@@ -27,7 +27,7 @@ public class GameWorldMap : Node2D
 
     public void SizeChanged()
     {
-        _map.Menu?.Resize(GetViewportRect().Size);
+        _map?.Menu?.Resize(GetViewportRect().Size);
     }
 
 

@@ -43,8 +43,8 @@ namespace HexagonGameProject.Data.Code
                 return 0;
             }
 
-            // Removal lock counts are negated here, so callers comparing them against a count get
-            // a non-positive number.
+            // Removal locks count downward, so their count is negated here and callers get the
+            // number of reservations either way.
             return inLockType == ItemLockEnum.RemoveItemFromPile ? tmpFoundLock.LockCount * -1 : tmpFoundLock.LockCount;
         }
 

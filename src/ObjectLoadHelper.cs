@@ -57,7 +57,7 @@ namespace HexagonGameProject.Data.Code
                 var tmpItem = new Item()
                 {
                     Name = tmpEntry.Key,
-                    Path = _itemsPath + tmpEntry.ToString(),
+                    Path = _itemsPath + tmpEntry.Key,
                     Scale = (float)GameObjectHelper.GetDoubleFromConfig(tmpConfig, tmpEntry.Key, "Scale", 1),
                     NpcOffsetX = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "NpcOffsetX", 0),
                     NpcOffsetY = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "NpcOffsetY", 0),
@@ -157,7 +157,7 @@ namespace HexagonGameProject.Data.Code
             {
                 var tmpTexturePath = "res://Data/" + inSourceList[tmpI];
                 yield return ResourceLoader.Load(tmpTexturePath) as Texture;
-                inSourceList.Remove(inSourceList[tmpI]);
+                inSourceList.RemoveAt(tmpI);
             }
         }
     }

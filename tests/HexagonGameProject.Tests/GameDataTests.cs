@@ -56,6 +56,7 @@ namespace HexagonGameProject.Tests
             Assert.Equal(ItemType.Tool, tmpLibrary.GetItem("Mallet", null).Type);
             Assert.Equal(ItemType.Weapon, tmpLibrary.GetItem("Spear", null).Type);
             Assert.Equal(6, tmpLibrary.GetItem("Beam", null).MaxCountCalculated);
+            Assert.Equal("Items/Beam", tmpLibrary.GetItem("Beam", null).Path);
 
             var tmpTextures = ObjectLoadHelper.LoadNPCTextureMapList()[0];
             Assert.Equal(6, tmpTextures.WiggleAnimation.Count);

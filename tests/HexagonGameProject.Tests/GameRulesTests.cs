@@ -33,5 +33,29 @@ namespace HexagonGameProject.Tests
             tmpSecond.RemoveLock();
             Assert.False(tmpMap.ItemLockHelper.IsItemLocked(3, 3, ItemLockEnum.RemoveItemFromPile));
         }
+
+        [Fact]
+        public void BuildTimeOfADeliveredItemRunsOutOnceWithThreeBuilders()
+        {
+            // The site's node comes from its scene, as the start builds it.
+            PackedScene.Builder = GodotHost.Scenes.Build;
+            var tmpMap = GameDataTests.NewMapWithTileMap(20, 20);
+            var tmpSite = tmpMap.GetHostNation().AddBuilding(10, 10, "Buildings/Lumberjack");
+            var tmpState = tmpSite.ConstructionState;
+            tmpState.Process(0.1f);
+            for (int i = 0; i < 3; i++)
+                Assert.True(tmpState.AddBuilder(new NPCSlime(tmpMap, new Vector2(2, 2 + i))));
+
+            Assert.True(tmpSite.AddItem(tmpMap.AssetLibrary.GetItem("Beam", tmpSite.Nation)));
+            for (int i = 0; i < 50 && tmpState.HasMaterial(); i++)
+                tmpState.Process(0.1f);
+            // Nothing is delivered since, so the time that item paid for stays used up.
+            for (int i = 0; i < 20; i++)
+            {
+                tmpState.Process(0.1f);
+                Assert.False(tmpState.HasMaterial());
+            }
+            Assert.Equal(1, tmpState.UsedBUildingmaterial);
+        }
     }
 }
