@@ -30,7 +30,7 @@ namespace HexagonGameProject.Data.Code
             Line2D tmpGraph = new Line2D()
             {
                 Width = 3,
-                Points = tmpAggregationList.Select(inItem => new Vector2(tmpStep * ++tmpIndex, tmpHeight - (tmpHeight * inItem.Count / tmpMaxValue))).ToArray()
+                Points = tmpAggregationList.Select(inItem => new Vector2(tmpStep * tmpIndex++, tmpHeight - (tmpHeight * inItem.Count / tmpMaxValue))).ToArray()
             };
 
             // The maximum is returned so callers can label the graph's scale.

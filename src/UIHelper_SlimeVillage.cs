@@ -349,10 +349,12 @@ namespace HexagonGameProject.Data.Code
         {
             if (inInnerSprite != null)
             {
-                // The graph is the last child, added after the label, so it is removed before a
-                // new one is drawn.
+                // The graph is the last child, added after the label, so it is removed and freed
+                // before a new one is drawn.
                 var tmpChildren = this._gameItemUsageStatisticsInfoPanel.GetChildren();
-                this._gameItemUsageStatisticsInfoPanel.RemoveChild(tmpChildren[tmpChildren.Count - 1] as Node);
+                var tmpOldGraph = tmpChildren[tmpChildren.Count - 1] as Node;
+                this._gameItemUsageStatisticsInfoPanel.RemoveChild(tmpOldGraph);
+                tmpOldGraph.QueueFree();
                 this._set2DLineOnItemGraph();
             }
         }

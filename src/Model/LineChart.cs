@@ -22,14 +22,16 @@ namespace HexagonGameProject.Data.Code.Model
         // Update the chart view
         public void UpdateChart()
         {
-            // Each update drops the previous "CanvasLayer" child and builds a fresh one, so every
-            // call redraws the whole chart from scratch.
-            GetNode("CanvasLayer").QueueFree();
-            CanvasLayer c = new CanvasLayer();
+            // Each update drops the previous "CanvasLayer" child and builds a fresh one under the
+            // same name, so every call redraws the whole chart from scratch.
+            Node tmpOldLayer = GetNode("CanvasLayer");
+            RemoveChild(tmpOldLayer);
+            tmpOldLayer.QueueFree();
+            CanvasLayer c = new CanvasLayer() { Name = "CanvasLayer" };
             AddChild(c);
-            // With no points the scale top is 1, which keeps InverseLerp from dividing by a zero
-            // range.
-            float maxY = chartPoints.Count > 0 ? chartPoints.Max() : 1;
+            // With no points, or a largest point of zero, the scale top is 1, which keeps
+            // InverseLerp from dividing by a zero range.
+            float maxY = chartPoints.Count > 0 && chartPoints.Max() != 0 ? chartPoints.Max() : 1;
             float minY = 0;
 
             // Create a Line2D node to draw the line

@@ -26,8 +26,7 @@ namespace HexagonGameProject.Data.Code.Model
                     _parentHelper.StepFinished(this);
                     break;
                 case TutorialDataSource.BuildingBuild:
-		    // The handler is never unsubscribed here, so a finished step still receives later
-		    // build events.
+		    // The handler is unsubscribed in BuildingBuild once the step is finished.
 		    inParentHelper.Map.GetHostNation().Events.BuildBuildingEvent += BuildingBuild;
                     break;
             }
@@ -40,6 +39,7 @@ namespace HexagonGameProject.Data.Code.Model
             // A building counts only when its Name equals DataSourceInfo exactly.
             if (inBuilding.Name == DataSourceInfo)
             {
+                _parentHelper.Map.GetHostNation().Events.BuildBuildingEvent -= BuildingBuild;
                 _parentHelper.StepFinished(this);
             }
         }

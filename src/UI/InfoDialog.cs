@@ -59,7 +59,7 @@ namespace HexagonGameProject.Data.Code.UI
                         _textLabel.MouseFilter = Godot.Control.MouseFilterEnum.Ignore;
 
                         _textLabel.RectScale = new Vector2(1.3f, 1.3f);
-                        _textLabel.SetSize(_contentControl.RectSize);
+                        _textLabel.SetSize(_contentControl.RectSize / _textLabel.RectScale);
                         _textLabel.BbcodeEnabled = true;
 
                         _textLabel.BbcodeText = inText;

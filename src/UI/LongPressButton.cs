@@ -95,9 +95,9 @@ namespace HexagonGameProject.Data.Code.UI
                 if (_timer != null)
                 {
 
-                    // Released within 0.33 s of the press counts as a short click; a later release
-                    // gives no ShortClick.
-                    if (_clickStartTime.Value.AddSeconds(_holdButtonDuration) > DateTime.Now)
+                    // Released within 0.33 s of the press counts as a short click; a later release,
+                    // or one with no press on this button, gives no ShortClick.
+                    if (_clickStartTime?.AddSeconds(_holdButtonDuration) > DateTime.Now)
                         EmitSignal("ShortClick");
 
                     _stopTimer();

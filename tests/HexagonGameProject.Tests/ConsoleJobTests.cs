@@ -33,6 +33,10 @@ namespace HexagonGameProject.Tests
             Assert.DoesNotContain("Starte ein neues Spiel", tmpSession.Do("hold Mittleres Spiel", "show Starte"));
             Assert.DoesNotContain("Starte ein neues Spiel", tmpSession.Do("hover Kleines Spiel", "wait 0.3", "show Starte"));
             Assert.Contains("Starte ein neues Spiel", tmpSession.Do("wait 0.5", "show Starte"));
+            // A release with no press on the button, as when a drag ends over it, is no click.
+            var tmpButton = (Godot.Control)GodotHost.SceneText.FindButton(tmpSession.Tree.Root, "Kleines Spiel");
+            tmpSession.Tree.Input(new Godot.InputEventMouseButton { ButtonIndex = (int)Godot.ButtonList.Left, Pressed = false }, tmpButton);
+            Assert.Contains("\"Mittleres Spiel\"", tmpSession.Do("show"));
             Assert.DoesNotContain("Starte ein neues Spiel", tmpSession.Do("leave Kleines Spiel", "press Kleines Spiel", "show Starte"));
         }
 
@@ -283,6 +287,9 @@ namespace HexagonGameProject.Tests
             var tmpInfo = tmpSession.Do("press !", "show Deine Waren");
             Assert.Contains("Spieler:0", tmpInfo);
             Assert.Contains("Deine Waren:Stein:15 | Holzbalken:18 | Hammer:3 | Brot:5 | Weizen:5 | Schwert:3 | Speer:3", tmpInfo);
+            // The label is drawn 1.3 times its size, so it is sized to fill the frame's content.
+            var tmpSizes = Regex.Match(tmpInfo, @"Control at \(15, 15\) size \(([\d.]+), [\d.]+\)\s+RichTextLabel at \(0, 0\) size \(([\d.]+), ");
+            Assert.Equal(float.Parse(tmpSizes.Groups[1].Value), float.Parse(tmpSizes.Groups[2].Value) * 1.3f, 1);
             // The open panel follows the goods: a site uses up beams.
             Assert.True(tmpSession.Place("Sawmill"));
             Assert.True(ConsoleSession.Number(tmpSession.Do("wait 30", "show Deine Waren"), "Holzbalken") < 18);
@@ -314,6 +321,12 @@ namespace HexagonGameProject.Tests
             var tmpShown = tmpSession.Do("press S", "show InfoDialog.png");
             Assert.Matches(@"""Item Statistik: \| Item Erstellungen \| alle 10s \| \d+ \| 0""", tmpShown);
             Assert.Matches(@"Line2D at \(-90, -90\): line through( \([\d.]+, [\d.]+\)){3,}", tmpShown);
+            // Each refresh frees the graph it replaces.
+            var tmpNodes = new System.Collections.Generic.List<Godot.Node>();
+            tmpSession.Tree.Root.CollectInTreeOrder(tmpNodes);
+            var tmpGraph = tmpNodes.OfType<Godot.Line2D>().Single();
+            tmpSession.Do("wait 2");
+            Assert.True(tmpGraph.IsFreed);
             // The other panel closes this one; pressed again, it closes.
             Assert.DoesNotContain("Statistik", tmpSession.Do("press !", "show"));
             Assert.DoesNotContain("Statistik", tmpSession.Do("press S", "press S", "show"));
@@ -330,6 +343,9 @@ namespace HexagonGameProject.Tests
             Assert.DoesNotContain("\">\"", tmpShown);
             Assert.True(tmpSession.Place("Lumberjack"));
             Assert.Contains("\">\"", tmpSession.Do("show"));
+            // A second one finishes no step again.
+            Assert.True(tmpSession.Place("Lumberjack"));
+            Assert.DoesNotContain("\">>\"", tmpSession.Do("show"));
             Assert.True(tmpSession.Place("Quarry"));
             Assert.Contains("\">>\"", tmpSession.Do("show"));
 
