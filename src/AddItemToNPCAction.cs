@@ -6,6 +6,8 @@ namespace HexagonGameProject.Data.Code
   {
     private float   _chanceForItem;
     private Item    _item;
+    // One generator for all villagers: generators made in the same tick would share a seed.
+    private static Random _random                        = new Random();
 
     public AddItemToNPCAction(INpcSlime inNpc, float inChanceForItem, Item inItem) : base(inNpc)
     {
@@ -15,8 +17,7 @@ namespace HexagonGameProject.Data.Code
 
     public override GameAction Process(float inDelta)
     {
-      var tmpRandom                                      = new Random();
-      var tmpRn                                          = tmpRandom.NextDouble();
+      var tmpRn                                          = _random.NextDouble();
 
       // NextDouble lies in [0,1): chance 0 never gives an item, 1 always does, and 0.25 gives
       // about one in four.

@@ -78,13 +78,12 @@ namespace HexagonGameProject.Data.Code
         /// </summary>
         private void _moveDiagonal()
         {
-            Vector2 tmpTarget = _parent.Offset - _pixelTarget;
-            tmpTarget = new Vector2(Math.Abs(tmpTarget.x), Math.Abs(tmpTarget.y));
-
             // Stops early once the target pixel is reached, so any overflow left over carries to
-            // the next frame.
+            // the next frame. The axis is chosen again for each step.
             while (_movementoverflow > 1)
             {
+                Vector2 tmpTarget = _parent.Offset - _pixelTarget;
+                tmpTarget = new Vector2(Math.Abs(tmpTarget.x), Math.Abs(tmpTarget.y));
 
                 if (tmpTarget.x > tmpTarget.y)
                 {

@@ -15,13 +15,15 @@ namespace HexagonGameProject.Data.Code {
     public override GameAction Process(float inDelta) {
       Item tmpItem = npc.RemoveItem();
       // On refusal the item goes back to the villager so it is not lost.
-      if (!_building.AddItem(tmpItem)) {
+      bool tmpDelivered = _building.AddItem(tmpItem);
+      if (!tmpDelivered) {
         npc.AddItem(tmpItem);
       }
       _token?.RemoveLock();
       _building.RemoveVisitor(npc);
-      // The delivered event fires even when the building refused the item.
-      GameEventHandler.Get().ItemDelivered(tmpItem);
+      // The delivered event fires only for an item the building took.
+      if (tmpDelivered)
+        GameEventHandler.Get().ItemDelivered(tmpItem);
       return base.Process(inDelta);
     }
 

@@ -30,9 +30,10 @@ namespace HexagonGameProject.Data.Code
                                                     .Where(inItem => PathHelper.CalculatePathAStar(npc.CurrentPosition, new Vector2(inItem.X, inItem.Y), _map) != null)
                                                     .FirstOrDefault();
 
+            // With no reachable pile it waits and then looks again, keeping what follows.
             if ( tmpItemPosition == null)
             {
-                return new WaitAction(0.5f);
+                return new WaitAction(0.5f).Then(this, false);
             }
 
             // The pile is locked before walking, so other NPCs do not go for the same item.

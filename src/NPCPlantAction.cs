@@ -68,7 +68,7 @@ namespace HexagonGameProject.Data.Code
 
         private GameAction _getWaitAction()
         {
-            return new NPCEntersBuilding(npc).Then(new WaitActionWithBuildingPaused(_building, 7), true).Then(new NPCPlantAction(npc, _map, _building), true);
+            return new NPCEntersBuilding(npc).Then(new WaitActionWithBuildingPaused(_building, 7), true).Then(new NPCPlantAction(npc, _map, _building, _loop), true);
         }
 
         public override GameAction Abort()

@@ -12,7 +12,7 @@ namespace HexagonGameProject.Data.Code
     public class NPCSearchAndPlantAction : NPCAction
     {
         private static List<Func<INpcSlime,GameMapInformation, GameAction>> _actionCreatorList = new List<Func<INpcSlime, GameMapInformation, GameAction>>() {
-                ( (INpcSlime inSlime, GameMapInformation inMap) => { return new NPCSearchOnMapAction(inSlime, inMap, inSlime.AssociatedBuilding); }) ,
+                ( (INpcSlime inSlime, GameMapInformation inMap) => { return new NPCSearchOnMapAction(inSlime, inMap, inSlime.AssociatedBuilding, false); }) ,
                 ( (INpcSlime inSlime, GameMapInformation inMap) => { return new NPCPlantAction(inSlime, inMap, inSlime.AssociatedBuilding, false); })
             };
 

@@ -46,7 +46,9 @@ namespace HexagonGameProject.Data.Code
 
         private GameAction _moveThenNext(GameAction inNext)
         {
-            // This dereferences _building, so reaching it with a null building throws.
+            // Without a building there is nothing to leave, so the next action follows at once.
+            if (_building == null)
+                return inNext;
             _building.RemoveVisitor(npc);
             GameAction tmpMove = NPCIdleMoveAction.MoveRandomly(_building.Map, npc);
             if (tmpMove != null)

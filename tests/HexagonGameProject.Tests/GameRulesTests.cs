@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Godot;
 using HexagonGameProject.Data.Code;
 using Xunit;
@@ -56,6 +58,84 @@ namespace HexagonGameProject.Tests
                 Assert.False(tmpState.HasMaterial());
             }
             Assert.Equal(1, tmpState.UsedBUildingmaterial);
+        }
+
+        /// <summary>
+        /// A grass map with the game scene's tile map, so sites and slimes get their nodes.
+        /// </summary>
+        private static GameMapInformation _grassMap()
+        {
+            PackedScene.Builder = GodotHost.Scenes.Build;
+            var tmpMap = GameDataTests.NewMapWithTileMap(20, 20);
+            for (int x = 0; x < 20; x++)
+                for (int y = 0; y < 20; y++)
+                    tmpMap.GetCell(x, y).BaseTile = TileEnum.Grass;
+            return tmpMap;
+        }
+
+        private static GameAction _run(GameAction inAction, float inSeconds)
+        {
+            for (float i = 0; i < inSeconds && inAction != null; i += 0.1f)
+                inAction = inAction.Process(0.1f);
+            return inAction;
+        }
+
+        [Fact]
+        public void ToolPickupWaitsForAPileAndThenGoesOn()
+        {
+            var tmpMap = _grassMap();
+            var tmpNation = tmpMap.GetHostNation();
+            var tmpSlime = tmpMap.AddNPC(2, 2, tmpNation);
+            bool tmpWentOn = false;
+
+            var tmpAction = _run(new NPCPickUpToolAction(tmpMap, tmpSlime, ItemHelper.GetItem("Mallet", tmpNation)).Then(new EventAction(() => tmpWentOn = true)), 2);
+            tmpMap.GetCell(4, 3).ItemStack = ItemHelper.GetItem("Mallet", tmpNation);
+            _run(tmpAction, 20);
+            Assert.Equal(NpcTypeEnum.Tool, tmpSlime.Type);
+            Assert.True(tmpWentOn);
+        }
+
+        [Fact]
+        public void WheatFarmerPlantsAfterEachHarvest()
+        {
+            var tmpMap = _grassMap();
+            var tmpNation = tmpMap.GetHostNation();
+            var tmpFarm = tmpNation.AddBuilding(10, 10, "Buildings/Wheatfarm");
+            var tmpFarmer = tmpMap.AddNPC(10, 10, tmpNation);
+            tmpFarmer.AssociatedBuilding = tmpFarm;
+            foreach (var tmpCell in new[] { tmpMap.GetCell(12, 10), tmpMap.GetCell(13, 13) })
+                tmpCell.GameObject = GameObjectHelper.FromConfig("WorldObjects/Wheat", tmpMap.AssetLibrary);
+            int _objects() => Enumerable.Range(0, 400).Count(i => tmpMap.GetCell(i % 20, i / 20).GameObject != null);
+
+            // Objects on the map: one wheat is harvested, then one is sown before the next harvest.
+            var tmpCounts = new List<int> { _objects() };
+            GameAction tmpAction = new NPCSearchAndPlantAction(tmpFarmer, tmpMap);
+            for (int i = 0; i < 600 && tmpCounts.Count < 3; i++)
+            {
+                tmpAction = tmpAction.Process(0.1f);
+                if (_objects() != tmpCounts.Last())
+                    tmpCounts.Add(_objects());
+            }
+            Assert.Equal(new[] { 2, 1, 2 }, tmpCounts);
+        }
+
+        [Fact]
+        public void SingleSowingWaitsForRoomAndEndsAfterOneSowing()
+        {
+            var tmpMap = _grassMap();
+            for (int x = 0; x < 20; x++)
+                for (int y = 0; y < 20; y++)
+                    tmpMap.GetCell(x, y).BaseTile = TileEnum.Water;
+            tmpMap.GetCell(10, 10).BaseTile = TileEnum.Grass;
+            var tmpFarm = tmpMap.GetHostNation().AddBuilding(10, 10, "Buildings/Wheatfarm");
+            var tmpFarmer = tmpMap.AddNPC(10, 10, tmpMap.GetHostNation());
+            tmpFarmer.AssociatedBuilding = tmpFarm;
+
+            var tmpAction = _run(new NPCPlantAction(tmpFarmer, tmpMap, tmpFarm, false), 1);
+            Assert.NotNull(tmpAction);
+            tmpMap.GetCell(9, 10).BaseTile = TileEnum.Grass;
+            Assert.Null(_run(tmpAction, 60));
+            Assert.NotNull(tmpMap.GetCell(9, 10).GameObject);
         }
     }
 }
