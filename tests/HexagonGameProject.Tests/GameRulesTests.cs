@@ -36,12 +36,31 @@ namespace HexagonGameProject.Tests
             Assert.False(tmpMap.ItemLockHelper.IsItemLocked(3, 3, ItemLockEnum.RemoveItemFromPile));
         }
 
+        /// <summary>
+        /// A 20x20 map of one tile with the game scene's tile map; sites and slimes get their nodes
+        /// from the scenes, as the start builds them.
+        /// </summary>
+        private static GameMapInformation _mapOf(TileEnum inTile)
+        {
+            PackedScene.Builder = GodotHost.Scenes.Build;
+            var tmpMap = GameDataTests.NewMapWithTileMap(20, 20);
+            for (int x = 0; x < 20; x++)
+                for (int y = 0; y < 20; y++)
+                    tmpMap.GetCell(x, y).BaseTile = inTile;
+            return tmpMap;
+        }
+
+        private static GameAction _run(GameAction inAction, float inSeconds)
+        {
+            for (float i = 0; i < inSeconds && inAction != null; i += 0.1f)
+                inAction = inAction.Process(0.1f);
+            return inAction;
+        }
+
         [Fact]
         public void BuildTimeOfADeliveredItemRunsOutOnceWithThreeBuilders()
         {
-            // The site's node comes from its scene, as the start builds it.
-            PackedScene.Builder = GodotHost.Scenes.Build;
-            var tmpMap = GameDataTests.NewMapWithTileMap(20, 20);
+            var tmpMap = _mapOf(TileEnum.Grass);
             var tmpSite = tmpMap.GetHostNation().AddBuilding(10, 10, "Buildings/Lumberjack");
             var tmpState = tmpSite.ConstructionState;
             tmpState.Process(0.1f);
@@ -60,30 +79,10 @@ namespace HexagonGameProject.Tests
             Assert.Equal(1, tmpState.UsedBUildingmaterial);
         }
 
-        /// <summary>
-        /// A grass map with the game scene's tile map, so sites and slimes get their nodes.
-        /// </summary>
-        private static GameMapInformation _grassMap()
-        {
-            PackedScene.Builder = GodotHost.Scenes.Build;
-            var tmpMap = GameDataTests.NewMapWithTileMap(20, 20);
-            for (int x = 0; x < 20; x++)
-                for (int y = 0; y < 20; y++)
-                    tmpMap.GetCell(x, y).BaseTile = TileEnum.Grass;
-            return tmpMap;
-        }
-
-        private static GameAction _run(GameAction inAction, float inSeconds)
-        {
-            for (float i = 0; i < inSeconds && inAction != null; i += 0.1f)
-                inAction = inAction.Process(0.1f);
-            return inAction;
-        }
-
         [Fact]
         public void ToolPickupWaitsForAPileAndThenGoesOn()
         {
-            var tmpMap = _grassMap();
+            var tmpMap = _mapOf(TileEnum.Grass);
             var tmpNation = tmpMap.GetHostNation();
             var tmpSlime = tmpMap.AddNPC(2, 2, tmpNation);
             bool tmpWentOn = false;
@@ -98,7 +97,7 @@ namespace HexagonGameProject.Tests
         [Fact]
         public void WheatFarmerPlantsAfterEachHarvest()
         {
-            var tmpMap = _grassMap();
+            var tmpMap = _mapOf(TileEnum.Grass);
             var tmpNation = tmpMap.GetHostNation();
             var tmpFarm = tmpNation.AddBuilding(10, 10, "Buildings/Wheatfarm");
             var tmpFarmer = tmpMap.AddNPC(10, 10, tmpNation);
@@ -122,10 +121,7 @@ namespace HexagonGameProject.Tests
         [Fact]
         public void SingleSowingWaitsForRoomAndEndsAfterOneSowing()
         {
-            var tmpMap = _grassMap();
-            for (int x = 0; x < 20; x++)
-                for (int y = 0; y < 20; y++)
-                    tmpMap.GetCell(x, y).BaseTile = TileEnum.Water;
+            var tmpMap = _mapOf(TileEnum.Water);
             tmpMap.GetCell(10, 10).BaseTile = TileEnum.Grass;
             var tmpFarm = tmpMap.GetHostNation().AddBuilding(10, 10, "Buildings/Wheatfarm");
             var tmpFarmer = tmpMap.AddNPC(10, 10, tmpMap.GetHostNation());
