@@ -1,5 +1,0 @@
-using Godot;
-
-namespace HexagonGameProject.Data.Code
-{
-}
