@@ -20,7 +20,7 @@ namespace HexagonGameProject.Data.Code
         public List<string> StoneList = new List<string>();
         public List<string> BuildingList = new List<string>();
 
-        public static string NPCSLimeVillagerKey = "NPC/SlimeVillager";
+        public static string NPCSlimeVillagerKey = "NPC/SlimeVillager";
 
 
         public AssetLibrary(string inConfigFile)

@@ -36,7 +36,7 @@ namespace HexagonGameProject.Data.Code
     /// </summary>
     private static Dictionary<string, Dictionary<int, ImageTexture>> _textureDictionary = new Dictionary<string, Dictionary<int, ImageTexture>>();
 
-    public int UsedBUildingmaterial => UsedItemList.Count;
+    public int UsedBuildingMaterial => UsedItemList.Count;
     /// <summary>
     /// Total is the sum of MaxCount over all materials, with null counting as zero.
     /// </summary>
@@ -174,11 +174,11 @@ namespace HexagonGameProject.Data.Code
 
         // Offset relative to the texture centre. Example: offset (40,10) on a 64x64 texture gives
         // (40+3-32, 10-22-32) = (11,-44).
-        Vector2 relativeFlagPose = new Vector2( building.FlagOffsetX, building.FlagOffsetY )
+        Vector2 relativeFlagPosition = new Vector2( building.FlagOffsetX, building.FlagOffsetY )
                                     - new Vector2( -3, 22 )
                                     - building.BuildingNode.GetTextureSize() / 2;
 
-        building.BuildingNode.SetFlagPolePosition(relativeFlagPose);
+        building.BuildingNode.SetFlagPolePosition(relativeFlagPosition);
 
         // Only these three types get the flag raised here.
         if (_buildingType == BuildingTypeEnum.Education
@@ -333,14 +333,14 @@ namespace HexagonGameProject.Data.Code
         // One position per material, taken in list order.
         tmpData.MoveNext();
 
-        var tmpSpote = building.GetAbsolutePositionToBuilding(tmpData.Current);
+        var tmpSpot = building.GetAbsolutePositionToBuilding(tmpData.Current);
 
         return new BuildingItemPosition
         {
           ItemType                                       = inItem.Name,
           Access                                         = InOutEnum.Input,
-          OffsetX                                        = (short)tmpSpote.x,
-          OffsetY                                        = (short)tmpSpote.y,
+          OffsetX                                        = (short)tmpSpot.x,
+          OffsetY                                        = (short)tmpSpot.y,
           MaxRequiredItemCount                           = inItem.MaxCount
         };
       }).ToList();

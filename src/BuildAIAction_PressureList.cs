@@ -13,7 +13,7 @@ namespace HexagonGameProject.Data.Code
 	{
 		#region fields
 
-		protected List<Building> _beeinBuildList = new List<Building>();
+		protected List<Building> _beeingBuildList = new List<Building>();
 		protected string _buildingFolderKey = "Buildings/";
 		protected int _maxPressure = 100;
 
@@ -24,7 +24,7 @@ namespace HexagonGameProject.Data.Code
 
 		public override GameAction Process(float inDelta)
 		{
-			if (_beeinBuildList.Count < maxBuildingInProgressCount)
+			if (_beeingBuildList.Count < maxBuildingInProgressCount)
 			{
 				List<Tuple<int, string>> tmpBuildingPressureList = _createBuildingPressureList();
 
@@ -38,7 +38,7 @@ namespace HexagonGameProject.Data.Code
 
 						if (tmpPositionToBuild != null)
 						{
-							_beeinBuildList.Add(_map.AddBuilding((int) tmpPositionToBuild.Value.x, (int) tmpPositionToBuild.Value.y, tmpBuildingType, nation));
+							_beeingBuildList.Add(_map.AddBuilding((int) tmpPositionToBuild.Value.x, (int) tmpPositionToBuild.Value.y, tmpBuildingType, nation));
 						}
 					}
 				}
@@ -78,12 +78,12 @@ namespace HexagonGameProject.Data.Code
 			new BuildPressureHelper(_smelterKey, 35, _ironMineKey, _quarryKey, _foresterKey) {OtherBuildingsMultiplier = 2, ExistingMultiplier = 12, MaxBuildingCount = 2},
 			new BuildPressureHelper(_templeSmallKey, 15, _ironMineKey, _quarryKey, _foresterKey) {OtherBuildingsMultiplier = 1, ExistingMultiplier = 20, MaxBuildingCount = 1},
 			new BuildPressureHelper(_wheatfarmKey, -15, _ironMineKey) {ExistingMultiplier = 30, MaxBuildingCount = 3},
-			new BuildPressureHelper(_BackeryKey, -15, _ironMineKey) {ExistingMultiplier = 70, MaxBuildingCount = 2},
+			new BuildPressureHelper(_bakeryKey, -15, _ironMineKey) {ExistingMultiplier = 70, MaxBuildingCount = 2},
 			new BuildPressureHelper(_toolSmithKey, -25, _ironMineKey) {ExistingMultiplier = 90, MaxBuildingCount = 1},
 			new BuildPressureHelper(_weaponSmithKey, -35, _smelterKey) {ExistingMultiplier = 40, MaxBuildingCount = 2}
 		};
 
-		protected static string _BackeryKey = "Bakery";
+		protected static string _bakeryKey = "Bakery";
 		protected static int _minItemsToFindNearObject = 5;
 		protected static string _lumberjackKey = "Lumberjack";
 		protected static string _sawmillKey = "Sawmill";
@@ -274,7 +274,7 @@ namespace HexagonGameProject.Data.Code
 		{
 			if (inBuilding.Nation == nation)
 			{
-				_beeinBuildList.Remove(inBuilding);
+				_beeingBuildList.Remove(inBuilding);
 
 				if (inBuilding.Name.Contains(_smallResidenceKey))
 				{

@@ -13,7 +13,7 @@ namespace HexagonGameProject.Data.Code
 			new BuildPressureHelper(_quarryKey, 40) {ExistingMultiplier = 35, MaxBuildingCount = 4},
 			new BuildPressureHelper(_smallResidenceKey, 0),
 			new BuildPressureHelper(_wheatfarmKey, -15, _ironMineKey) {ExistingMultiplier = 30},
-			new BuildPressureHelper(_BackeryKey, -15, _ironMineKey) {ExistingMultiplier = 70, MaxBuildingCount = 2},
+			new BuildPressureHelper(_bakeryKey, -15, _ironMineKey) {ExistingMultiplier = 70, MaxBuildingCount = 2},
 			new BuildPressureHelper(_ironMineKey, 10, _sawmillKey, _lumberjackKey) {MinDistToSameBuilding = 9, MaxBuildingCount = 4},
 			new BuildPressureHelper(_smelterKey, 35, _ironMineKey, _quarryKey, _foresterKey) {OtherBuildingsMultiplier = 2, ExistingMultiplier = 12, MaxBuildingCount = 2},
 			new BuildPressureHelper(_toolSmithKey, -25, _ironMineKey) {ExistingMultiplier = 90},

@@ -78,7 +78,7 @@ namespace HexagonGameProject.Data.Code
                     .Where(inItem => _getItemPositionCell(inItem).ItemStack?.IsFull() != true).Count() == 0;
         }
 
-        public Item ItemAtPossition(int inX, int inY)
+        public Item ItemAtPosition(int inX, int inY)
         {
             foreach (BuildingItemPosition buildingItemPosition in ItemPlacementList)
             {
@@ -158,11 +158,11 @@ namespace HexagonGameProject.Data.Code
             return GetItemPositionCellVector(listTmp);
         }
 
-        public InOutEnum? TypeForItemPosition(Vector2 inPositionToCkeck)
+        public InOutEnum? TypeForItemPosition(Vector2 inPositionToCheck)
         {
             foreach (BuildingItemPosition buildingItemPosition in ItemPlacementList)
             {
-                if (GetItemPositionCellVector(buildingItemPosition) == inPositionToCkeck)
+                if (GetItemPositionCellVector(buildingItemPosition) == inPositionToCheck)
                 {
                     return buildingItemPosition.Access;
                 }
@@ -230,8 +230,8 @@ namespace HexagonGameProject.Data.Code
                 // the sprite is created once here and only updated afterwards.
                 tmpCell.ItemStack = inItem.Clone();
                 tmpCell.ItemStack.MaxCount = tmpInCell.MaxRequiredItemCount ?? tmpCell.ItemStack.MaxCount;
-                Vector2 styePos = Map.TileToPixel(GetItemPositionCellVector(tmpInCell));
-                SetDisplaySpriteForItem(tmpCell, styePos);
+                Vector2 tmpPixelPosition = Map.TileToPixel(GetItemPositionCellVector(tmpInCell));
+                SetDisplaySpriteForItem(tmpCell, tmpPixelPosition);
             }
             else
             {

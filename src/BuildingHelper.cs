@@ -186,7 +186,7 @@ namespace HexagonGameProject.Data.Code {
                 if (!tmpBorderSpacing.Contains(tmpBorder) && inBuilding.Map.GetCell(tmpBorder).CanTraverse() && !inBuilding.Map.ItemLockHelper.IsItemLocked(tmpBorder, ItemLockEnum.AddItemToPile)) {
                     yield return tmpBorder;
 
-                    tmpBorderSpacing.AddRange(tmpBorder.NeighbourCellLis_NoMapBoundry());
+                    tmpBorderSpacing.AddRange(tmpBorder.NeighbourCellList_NoMapBoundary());
                 }
             }
         }
@@ -199,7 +199,7 @@ namespace HexagonGameProject.Data.Code {
             List<Vector2> tmpBuildingPositionCellList = inBuilding.BlockedPositionVectorList.Select(inItem => inBuilding.GetRelativePositionToBuilding(inItem)).ToList();
 
             foreach (Vector2 tmpBuildingPositionCell in tmpBuildingPositionCellList) {
-                Vector2[] tmpNeighbourCellArray = tmpBuildingPositionCell.NeighbourCellLis_NoMapBoundry();
+                Vector2[] tmpNeighbourCellArray = tmpBuildingPositionCell.NeighbourCellList_NoMapBoundary();
 
                 // only the first 6 cell around are relevant
                 for (int i = 5; i >= 0; i--) {

@@ -60,7 +60,7 @@ namespace HexagonGameProject.Data.Code
       tmpHeightLeftBorder                                = Math.Min(tmpHeightLeftBorder, _map.Height) - (int)inPosition.y;
       long[] tmpBuildingMap                              = _map.Cache.GetTileTypedBinarySquare(_buildingInfo, inPosition);
 
-      long[] tmpHelpArray                                = CreateLongHelpArrayForBuildingSurrount((int)inPosition.x, (int)inPosition.y);
+      long[] tmpHelpArray                                = CreateLongHelpArrayForBuildingSurround((int)inPosition.x, (int)inPosition.y);
 
       // Callback offsets are relative to the block origin.
       for (int tmpX = tmpWidthLeftBorder - 1; tmpX >= 0; tmpX--)
@@ -91,7 +91,7 @@ namespace HexagonGameProject.Data.Code
       return true;
     }
 
-    public long[] CreateLongHelpArrayForBuildingSurrount(int tmpXStart, int tmpYStart)
+    public long[] CreateLongHelpArrayForBuildingSurround(int tmpXStart, int tmpYStart)
     {
       // A surrounding cell is free only with no item, node, building or game object, and a base
       // tile other than 0.

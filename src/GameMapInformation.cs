@@ -173,7 +173,7 @@ public class GameMapInformation : ISaveableObject<GameSaveState>
 
     public NPCSlime AddNPC(int inX, int inY, Nation inNation, NpcTypeEnum inType = NpcTypeEnum.Porter)
     {
-        WorldObject lGameObject = GameObjectHelper.FromConfig(ObjectLoadHelper.NPCSLimeVillagerKey, inNation.Map.AssetLibrary);
+        WorldObject lGameObject = GameObjectHelper.FromConfig(ObjectLoadHelper.NPCSlimeVillagerKey, inNation.Map.AssetLibrary);
         NPCSlime lSlime = new NPCSlime(this, new Vector2(inX, inY), inType) {Nation = inNation, GameObject = lGameObject};
         Vector2 lPixelVector = this.TileToPixel(new Vector2(inX, inY));
 
@@ -351,7 +351,7 @@ public class GameMapInformation : ISaveableObject<GameSaveState>
         {
             var lCell = GetCell(lItem.X, lItem.Y);
             // First throws if an item refers to a nation id missing from the save.
-            var lItemStack = ItemHelper.GetItem(lItem.Name, _nationList.First(iNnation => iNnation.NationId == lItem.NationId));
+            var lItemStack = ItemHelper.GetItem(lItem.Name, _nationList.First(inNation => inNation.NationId == lItem.NationId));
             lItemStack.Count = lItem.Count;
             lCell.ItemStack = lItemStack;
         }

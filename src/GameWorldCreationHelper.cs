@@ -12,9 +12,9 @@ namespace HexagonGameProject.Data.Code
         {
             // A fresh random seed is stored in the map, so a map can be rebuilt with
             // GenerateMapWithNewSeed.
-            int tmpWorldSeet = new Random().Next();
-            float tmpPerlineNoiseFactor = GenerateMapWithNewSeed(inMap, inNewGameSettings, tmpWorldSeet);
-            AddWorldObjects(inMap, tmpPerlineNoiseFactor);
+            int tmpWorldSeed = new Random().Next();
+            float tmpPerlinNoiseFactor = GenerateMapWithNewSeed(inMap, inNewGameSettings, tmpWorldSeed);
+            AddWorldObjects(inMap, tmpPerlinNoiseFactor);
 
             List<Tuple<Vector2, int>> tmpNationStartPositionList = new List<Tuple<Vector2, int>>();
 
@@ -26,7 +26,7 @@ namespace HexagonGameProject.Data.Code
             Tuple<Vector2, int> tmpMainStartPosition = null;
             while (tmpMainStartPosition == null)
                 tmpMainStartPosition = GetNextNationStartPosition(tmpNationStartPositionList, inMap,
-                                                                  (int)(tmpPerlineNoiseFactor / 1.6f), tmpRandom.Next);
+                                                                  (int)(tmpPerlinNoiseFactor / 1.6f), tmpRandom.Next);
             tmpNationStartPositionList.Add(tmpMainStartPosition);
             if (inWorld != null)
             {
@@ -40,7 +40,7 @@ namespace HexagonGameProject.Data.Code
             {
                 tmpMainStartPosition = GetNextNationStartPosition(tmpNationStartPositionList,
                                                                   inMap,
-                                                                  (int)(tmpPerlineNoiseFactor / 2.1f),
+                                                                  (int)(tmpPerlinNoiseFactor / 2.1f),
                                                                   tmpRandom.Next);
                 // A computer nation whose position search fails is skipped, so fewer nations than
                 // AICount can be created on small or watery maps.
@@ -57,28 +57,28 @@ namespace HexagonGameProject.Data.Code
 
         public static float GenerateMapWithNewSeed(GameMapInformation inMap, NewGameSettings inNewGameSettings, int inNewWorldSeed)
         {
-            float tmpPerlineNoiseFactor = GenerateMap(inMap, inNewGameSettings, inNewWorldSeed);
+            float tmpPerlinNoiseFactor = GenerateMap(inMap, inNewGameSettings, inNewWorldSeed);
             SmoothOutMap(inMap);
             SetBorderTiles(inMap.BaseTileMap, inMap);
-            return tmpPerlineNoiseFactor;
+            return tmpPerlinNoiseFactor;
         }
 
 
-        public static void AddWorldObjects(GameMapInformation inMap, float tmpPerlineNoiseFactor)
+        public static void AddWorldObjects(GameMapInformation inMap, float tmpPerlinNoiseFactor)
         {
             // Object counts scale with area: a 64 by 64 map gives 32, so 320 trees and 128 stones.
             float tmpMapScale = inMap.Width * inMap.Height / 128f;
-            TreePlantAI.PlantTrees(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 10), tmpPerlineNoiseFactor);
-            TreePlantAI.PlantStones(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 4), tmpPerlineNoiseFactor);
+            TreePlantAI.PlantTrees(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 10), tmpPerlinNoiseFactor);
+            TreePlantAI.PlantStones(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 4), tmpPerlinNoiseFactor);
         }
 
 
-        public static float GenerateMap(GameMapInformation inMap, NewGameSettings inNewGameSettings, int tmpWorldSeet)
+        public static float GenerateMap(GameMapInformation inMap, NewGameSettings inNewGameSettings, int tmpWorldSeed)
         {
-            inMap.Seed = tmpWorldSeet;
-            float tmpPerlineNoiseFactor = CalculateNoiseFactor(inNewGameSettings);
-            FillMapWithGrasPerlin(inMap, tmpWorldSeet, tmpPerlineNoiseFactor);
-            return tmpPerlineNoiseFactor;
+            inMap.Seed = tmpWorldSeed;
+            float tmpPerlinNoiseFactor = CalculateNoiseFactor(inNewGameSettings);
+            FillMapWithGrasPerlin(inMap, tmpWorldSeed, tmpPerlinNoiseFactor);
+            return tmpPerlinNoiseFactor;
         }
 
 
@@ -159,11 +159,11 @@ namespace HexagonGameProject.Data.Code
                     int[] tmpSurround = new int[6]; // set default Water
                     for (int i = tmpNeighborList.Count - 1; i >= 0; i--)
                     {
-                        var tmpNeightborTile = inMap.GetCell(tmpNeighborList[i]).BaseTile;
-                        tmpSurround[i] = (int)tmpNeightborTile;
+                        var tmpNeighborTile = inMap.GetCell(tmpNeighborList[i]).BaseTile;
+                        tmpSurround[i] = (int)tmpNeighborTile;
                     }
 
-                    List<int> tmpReorganizedSurround = _reorganizeSurroundListForTileReplacementNew1(inCell.y, tmpSurround);
+                    List<int> tmpReorganizedSurround = _reorganizeSurroundListForTileReplacement(inCell.y, tmpSurround);
                     var tmpNewTileId = inTilePlacement.GetNewType((int)inCell.BaseTile, tmpReorganizedSurround);
                     inCell.DisplayTile = tmpNewTileId;
                     _setTileMapCell(inMap, inCell.x, inCell.y, tmpNewTileId);
@@ -179,7 +179,7 @@ namespace HexagonGameProject.Data.Code
         /// both branches map to the same clockwise order from top-left that the tile placement
         /// lookup expects.
         /// </summary>
-        private static List<int> _reorganizeSurroundListForTileReplacementNew1(int tmpY, int[] tmpSurround)
+        private static List<int> _reorganizeSurroundListForTileReplacement(int tmpY, int[] tmpSurround)
         {
             if (tmpY % 2 == 0)
             {
@@ -253,7 +253,7 @@ namespace HexagonGameProject.Data.Code
             tmpAddList.Add(_addBeamStack);
             tmpAddList.Add(_addNpc);
             tmpAddList.Add(_addNpc);
-            tmpAddList.Add(_addNpcWithPixaxe);
+            tmpAddList.Add(_addNpcWithPickaxe);
             tmpAddList.Add(_addNpc);
             tmpAddList.Add(_addNpcWithAxe);
             tmpAddList.Add(_addNpc);
@@ -320,7 +320,7 @@ namespace HexagonGameProject.Data.Code
         }
 
 
-        private static void _addNpcWithPixaxe(TileMap inWorld, Nation inNation, GameMapInformation inMap, Vector2 inPosition)
+        private static void _addNpcWithPickaxe(TileMap inWorld, Nation inNation, GameMapInformation inMap, Vector2 inPosition)
         {
             var tmpNpcSlime = _addWorkerNpcWithoutItem(inNation, inPosition);
             ObjectLoadHelper.SetSlimeWorkerTypeIcon("Pickaxe", tmpNpcSlime);
@@ -466,10 +466,10 @@ namespace HexagonGameProject.Data.Code
             List<TileEnum> tmpUniqueNeighbors = new List<TileEnum>(6);
             for (int i = inNeighborList.Count - 1; i >= 0; i--)
             {
-                var tmpNeightborTile = inMap.GetCell(inNeighborList[i]).BaseTile;
-                if (tmpNeightborTile != inCell.BaseTile)
+                var tmpNeighborTile = inMap.GetCell(inNeighborList[i]).BaseTile;
+                if (tmpNeighborTile != inCell.BaseTile)
                 {
-                    tmpUniqueNeighbors.Add(tmpNeightborTile);
+                    tmpUniqueNeighbors.Add(tmpNeighborTile);
                 }
             }
 

@@ -23,14 +23,14 @@ namespace HexagonGameProject.Data.Code
         
         public Model.BuildingBlockPositionData GetBuildingPositionData(Building inBuildingType)
         {
-            if (_buildingBlockPositionDataDictionary.TryGetValue(inBuildingType.Name, out var tmpDate))
-                return tmpDate;
+            if (_buildingBlockPositionDataDictionary.TryGetValue(inBuildingType.Name, out var tmpData))
+                return tmpData;
             // Both lists are built through their own caches, so the blocked list and the space
             // list here are the same instances the other getters return.
-            var tmpNewDate = new Model.BuildingBlockPositionData(GetBuildingBlockedPositionVectorList(inBuildingType),
+            var tmpNewData = new Model.BuildingBlockPositionData(GetBuildingBlockedPositionVectorList(inBuildingType),
                 GetBuildingSurroundingBlockListForEmptySpace(inBuildingType));
-            _buildingBlockPositionDataDictionary.Add(inBuildingType.Name, tmpNewDate);
-            return tmpNewDate;
+            _buildingBlockPositionDataDictionary.Add(inBuildingType.Name, tmpNewData);
+            return tmpNewData;
         }
 
         public List<Vector2> GetBuildingBlockedPositionVectorList(Building inBuildingType, Dictionary<string, Dictionary<string, string>> inConfigDictionary = null)
@@ -44,8 +44,8 @@ namespace HexagonGameProject.Data.Code
             if ((inConfigDictionary 
                  ?? inBuildingType.Map.AssetLibrary?.GetDictionaryFromConfig(inBuildingType.Name) 
                  ?? GameObjectHelper.GetDictionaryFromConfig(inBuildingType.Name)
-                ).TryGetValue("position", out var tmpConfigDictionry))
-                foreach (var tmpItem in tmpConfigDictionry.Where(inItem => inItem.Key.StartsWith("Size")))
+                ).TryGetValue("position", out var tmpConfigDictionary))
+                foreach (var tmpItem in tmpConfigDictionary.Where(inItem => inItem.Key.StartsWith("Size")))
                 {
                     // Each "Size" entry is "row,from,to". For example "2,1,3" blocks (3,2), (2,2)
                     // and (1,2): the first number becomes y and the range runs over x from high to
@@ -98,7 +98,7 @@ namespace HexagonGameProject.Data.Code
                     continue;
                 }
                 
-                foreach (var tmpNeighbor in PathHelper.NeighbourCellLis_NoMapBoundry(tmpItem))
+                foreach (var tmpNeighbor in PathHelper.NeighbourCellList_NoMapBoundary(tmpItem))
                 {
                     // Neighbours are compared after removing the offset, so the same cell found at
                     // two offsets is still added once.
@@ -110,7 +110,7 @@ namespace HexagonGameProject.Data.Code
 
             foreach (var tmpItem in inBuildingType.ItemPlacementList)
             {
-                foreach (var tmpNeighbor in PathHelper.NeighbourCellLis_NoMapBoundry(new Vector2(tmpItem.OffsetX, tmpItem.OffsetY)))
+                foreach (var tmpNeighbor in PathHelper.NeighbourCellList_NoMapBoundary(new Vector2(tmpItem.OffsetX, tmpItem.OffsetY)))
                 {
                     if(tmpList.Any(inItem => tmpNeighbor == inItem))
                         continue;

@@ -9,7 +9,7 @@ namespace HexagonGameProject.Data.Code
 {
     public static class HelptextBuilder
     {
-        public static string[] BuilingHoverText(string inBuildingType, GameMapInformation inMap)
+        public static string[] BuildingHoverText(string inBuildingType, GameMapInformation inMap)
         {
             // Only the last path segment is used as the language key, so "a/b/Mill" looks up
             // "Mill" and "MillDescription".

@@ -70,7 +70,7 @@ public class InGameLeftSelector : Control
 
     public void BuildingHoverInformation(string inBuildingType)
     {
-        Map.Menu.ShowObjectInfo(new Vector2(RectSize.x + 350, 220), this.GetParent(), HexagonGameProject.Data.Code.HelptextBuilder.BuilingHoverText(inBuildingType, Map));
+        Map.Menu.ShowObjectInfo(new Vector2(RectSize.x + 350, 220), this.GetParent(), HexagonGameProject.Data.Code.HelptextBuilder.BuildingHoverText(inBuildingType, Map));
     }
 
     public void Resize(Vector2 inNewSize)

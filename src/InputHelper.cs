@@ -281,7 +281,7 @@ namespace HexagonGameProject.Data.Code
 
                     if (!string.IsNullOrEmpty(_map.BuildingToPlace))
                     {
-                        _addBuildingAtPossitionIfPossible(tmpTilePosition, _map.BuildingToPlace);
+                        _addBuildingAtPositionIfPossible(tmpTilePosition, _map.BuildingToPlace);
                     }
                     else
                     {
@@ -309,11 +309,11 @@ namespace HexagonGameProject.Data.Code
         }
 
 
-        private Vector2 _calculateMousePosition(Vector2 inMousePostition)
+        private Vector2 _calculateMousePosition(Vector2 inMousePosition)
 
         {
             // Converts screen position to tile map space: undo the zoom, then the map offset.
-            return inMousePostition / _scale - _gameTileMap.Position;
+            return inMousePosition / _scale - _gameTileMap.Position;
         }
 
         public void HideBuildPositionSelector()
@@ -344,13 +344,13 @@ namespace HexagonGameProject.Data.Code
 
 
             // Must run before _scale changes, because the position calculation uses the old zoom.
-            this._setVieportForZoomAndMouseCursor(inValue, tmpLayer);
+            this._setViewportForZoomAndMouseCursor(inValue, tmpLayer);
 
             _scale *= inValue;
             tmpLayer.Scale = tmpLayer.Scale * inValue;
         }
 
-        private void _setVieportForZoomAndMouseCursor(float inValue, CanvasLayer inMap)
+        private void _setViewportForZoomAndMouseCursor(float inValue, CanvasLayer inMap)
 
         {
             // zoom on mouse cursor as center
@@ -397,7 +397,7 @@ namespace HexagonGameProject.Data.Code
         }
 
 
-        private void _addBuildingAtPossitionIfPossible(Vector2 inTilePosition, string inBuildingType)
+        private void _addBuildingAtPositionIfPossible(Vector2 inTilePosition, string inBuildingType)
 
         {
             if (string.IsNullOrEmpty(inBuildingType))

@@ -68,7 +68,7 @@ namespace HexagonGameProject.Data.Code
 
                 foreach (var tmpObjectWithPosition in tmpBuildings)
                 {
-                    Item tmpBuilding = tmpObjectWithPosition.Object.ItemAtPossition(inX, inY);
+                    Item tmpBuilding = tmpObjectWithPosition.Object.ItemAtPosition(inX, inY);
 
                     if (tmpBuilding != null)
                     {

@@ -9,7 +9,7 @@ public class Map : Node2D
 {
     private GameMapInformation _map;
     private InputHelper _inputHelper;
-    private Node _turtorial;
+    private Node _tutorial;
 
     /// <summary>
     /// Builds the map model, wires the overlay menus to their scene nodes, and registers input,
@@ -89,12 +89,12 @@ public class Map : Node2D
     /// Opens the tutorial panel if closed and closes it if open; the X button calls back here to
     /// close it.
     /// </summary>
-    public void ToggleTurtorial()
+    public void ToggleTutorial()
     {
-        if (_turtorial != null)
+        if (_tutorial != null)
         {
-            _turtorial.QueueFree();
-            _turtorial = null;
+            _tutorial.QueueFree();
+            _tutorial = null;
             return;
         }
 
@@ -103,7 +103,7 @@ public class Map : Node2D
         tmpInfoLayer.ButtonTimerSupport = _map.ButtonTimer;
         tmpInfoLayer.AddTopButton("X", () =>
         {
-            ToggleTurtorial();
+            ToggleTutorial();
         });
 
         if (tmpDoneSteps.Count == 0)
@@ -135,8 +135,8 @@ public class Map : Node2D
                 }, Settings.Get().GetLanguageText("Tutorial_RemoveAllOldMessages", null));
             }
         }
-        _turtorial = tmpInfoLayer;
-        _map.Menu.RightSelector.AddChild(_turtorial, false);
+        _tutorial = tmpInfoLayer;
+        _map.Menu.RightSelector.AddChild(_tutorial, false);
         tmpInfoLayer.Resize(new Vector2(250, 300));
         tmpInfoLayer.RectPosition = new Vector2(-250, 100);
     }
@@ -147,10 +147,10 @@ public class Map : Node2D
     /// </summary>
     public void UpdateTutorialWindow()
     {
-        if (_turtorial != null)
+        if (_tutorial != null)
         {
-            ToggleTurtorial();
-            ToggleTurtorial();
+            ToggleTutorial();
+            ToggleTutorial();
         }
     }
 

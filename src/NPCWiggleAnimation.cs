@@ -66,7 +66,7 @@ namespace HexagonGameProject.Data.Code {
 
       tmpPos = _addTextureToList(tmpStep, tmpPos, npc.TextureMap.WiggleBase);
 
-      foreach (int tmpIndex in _getWiggleUpset(tmpPos, tmpWiggleEndTime)) {
+      foreach (int tmpIndex in _getWiggleOffsetList(tmpPos, tmpWiggleEndTime)) {
         if (tmpIndex == 0) {
           tmpPos = _addTextureToList(tmpStep, tmpPos, npc.TextureMap.WiggleBase);
         } else if (tmpIndex < 0) {
@@ -88,7 +88,7 @@ namespace HexagonGameProject.Data.Code {
     /// Fills the remaining frames with swings whose direction alternates; swing height is limited
     /// by the max wiggle setting.
     /// </summary>
-    private List<int> _getWiggleUpset(float tmpPos, float tmpWiggleEndTime) {
+    private List<int> _getWiggleOffsetList(float tmpPos, float tmpWiggleEndTime) {
       // Example: 0.6 s left gives 15 frames: a 6-frame swing, then a 6-frame swing back, then a
       // 2-frame swing and a lone base frame.
       int tmpWholeWiggleTextures = (int) ((tmpWiggleEndTime - tmpPos) * FPS);
@@ -126,8 +126,8 @@ namespace HexagonGameProject.Data.Code {
       return tmpReturnList;
     }
 
-    private float _addTextureToList(float tmpStep, float tmpPos, Texture inTexure) {
-      _preparedTextureList.Add(new Tuple<float, Texture>(tmpPos, inTexure));
+    private float _addTextureToList(float tmpStep, float tmpPos, Texture inTexture) {
+      _preparedTextureList.Add(new Tuple<float, Texture>(tmpPos, inTexture));
       tmpPos += tmpStep;
       return tmpPos;
     }

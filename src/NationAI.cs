@@ -4,7 +4,7 @@ namespace HexagonGameProject.Data.Code
 	{
 		private GameMapInformation _map;
 		private GameAction _buildAction;
-		private GameAction _teadDownAction;
+		private GameAction _tearDownAction;
 		private GameAction _warAction;
 
 		public NationAI(Nation inNation, GameMapInformation inMap) : base(inNation)
@@ -21,14 +21,14 @@ namespace HexagonGameProject.Data.Code
 				_buildAction = new BuildAIAction_PressureList_2(nation, _map);
 			}
 
-			_teadDownAction = new TearDownBuildingAI(nation, _map);
+			_tearDownAction = new TearDownBuildingAI(nation, _map);
 		}
 
 		public override GameAction Process(float inDelta)
 		{
 			// Each sub-action returns the action to run next, usually a wait chained back to
 			// itself.
-			_teadDownAction = _teadDownAction.Process(inDelta);
+			_tearDownAction = _tearDownAction.Process(inDelta);
 			_buildAction = _buildAction.Process(inDelta);
 			return this;
 		}

@@ -6,7 +6,7 @@ namespace HexagonGameProject.Data.Code
 {
     public class ObjectLoadHelper
     {
-        public static string NPCSLimeVillagerKey = "NPC/SlimeVillager";
+        public static string NPCSlimeVillagerKey = "NPC/SlimeVillager";
         private static string _itemsPath = "Items/";
 
         public static Item GetItem(string inName, Nation inNation)
@@ -17,7 +17,7 @@ namespace HexagonGameProject.Data.Code
         public static void SetSlimeWorkerTypeIcon(string inWorkerType, NPCSlime inSlime)
         {
             var tmpWorkerTypes =
-                GameObjectHelper.GetDictionaryFromConfig(ObjectLoadHelper.NPCSLimeVillagerKey,
+                GameObjectHelper.GetDictionaryFromConfig(ObjectLoadHelper.NPCSlimeVillagerKey,
                     inSlime.Nation.Map.AssetLibrary);
 
 
@@ -109,7 +109,7 @@ namespace HexagonGameProject.Data.Code
         {
             var tmpTextureMapList = new List<NPCTextureMap>();
 
-            var tmpVisuals = GameObjectHelper.GetDictionaryFromConfig(ObjectLoadHelper.NPCSLimeVillagerKey, null);
+            var tmpVisuals = GameObjectHelper.GetDictionaryFromConfig(ObjectLoadHelper.NPCSlimeVillagerKey, null);
 
             // Throws if the config has no "visuals" section.
             var tmpAnimationDict = tmpVisuals["visuals"];

@@ -17,10 +17,10 @@ namespace HexagonGameProject.Data.Code
         /// </summary>
         public static List<Vector2> NeighbourCellList(Vector2 inPosition, GameMapInformation inMap)
         {
-            return NeighbourCellLis_NoMapBoundry(inPosition).Where(inItem => inMap.IsPositionValidCell(inItem.x, inItem.y)).ToList();
+            return NeighbourCellList_NoMapBoundary(inPosition).Where(inItem => inMap.IsPositionValidCell(inItem.x, inItem.y)).ToList();
         }
 
-        public static Vector2[] NeighbourCellLis_NoMapBoundry(this Vector2 inPosition)
+        public static Vector2[] NeighbourCellList_NoMapBoundary(this Vector2 inPosition)
         {
             float x = inPosition.x, y = inPosition.y;
             if (Math.Abs((int)y) % 2 == 0)
@@ -44,7 +44,7 @@ namespace HexagonGameProject.Data.Code
         public static List<Vector2> NeighbourCellList_Spaced(Vector2 inPosition, GameMapInformation inMap)
         {
             var tmpCube = _toCube(inPosition);
-            return NeighbourCellLis_NoMapBoundry(inPosition)
+            return NeighbourCellList_NoMapBoundary(inPosition)
                 .Select(inItem => _fromCube(tmpCube + (_toCube(inItem) - tmpCube) * 2))
                 .Where(inItem => inMap.IsPositionValidCell(inItem.x, inItem.y))
                 .ToList();

@@ -20,12 +20,12 @@ namespace HexagonGameProject.Data.Code
 
 		public override GameAction Process(float inDelta)
 		{
-			_tearDownBuldingsWithoutMaterialInRange();
+			_tearDownBuildingsWithoutMaterialInRange();
 
 			return new WaitAction(5).Then(this);
 		}
 
-		private void _tearDownBuldingsWithoutMaterialInRange()
+		private void _tearDownBuildingsWithoutMaterialInRange()
 		{
 			foreach (var tmpBuilding in nation.BuildingList)
 			{

@@ -160,7 +160,7 @@ namespace HexagonGameProject.Data.Code
             tmpHelpTextBtn.SetFontSize(30);
 
             var tmpTutorialBtn = GameMenuLayer.GetChildByTypeRecursive<InGameRightSide>().AddTopButton();
-            tmpTutorialBtn.Connect("pressed", this.LeftSelector.GetParent().GetParent().GetParent().GetChildByTypeRecursive<Map>(), "ToggleTurtorial");
+            tmpTutorialBtn.Connect("pressed", this.LeftSelector.GetParent().GetParent().GetParent().GetChildByTypeRecursive<Map>(), "ToggleTutorial");
             tmpTutorialBtn.SetText("T");
             tmpTutorialBtn.SetSize(new Vector2(50, 50));
             tmpTutorialBtn.SetFontSize(30);

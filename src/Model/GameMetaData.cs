@@ -26,13 +26,13 @@ namespace HexagonGameProject.Data.Code.Model
         public BlockInformation[] SurroundBlockArray { get; }
         public BlockInformation[] CoreBlockArray { get; }
 
-        public BuildingBlockPositionData(List<Vector2> inBuildingBLockList, List<Vector2> inBuildingSurroundList)
+        public BuildingBlockPositionData(List<Vector2> inBuildingBlockList, List<Vector2> inBuildingSurroundList)
         {
-            BuildingBlockVectorArray = inBuildingBLockList.ToArray();
+            BuildingBlockVectorArray = inBuildingBlockList.ToArray();
             BuildingSurroundBlockVectorArray = inBuildingSurroundList.ToArray();
 
             // Union drops duplicate positions shared by the core and surround lists.
-            var tmpSumListe = inBuildingBLockList.Union(inBuildingSurroundList).ToList();
+            var tmpSumListe = inBuildingBlockList.Union(inBuildingSurroundList).ToList();
 
             // Extents are distances from the origin: a minimum x of -2 gives FromLeft 2. Both
             // lists empty makes Min throw.
@@ -42,7 +42,7 @@ namespace HexagonGameProject.Data.Code.Model
             this.FromBottom = (int)tmpSumListe.Max(inItem => inItem.y);
 
             this.SurroundBlockArray = _createBlockInformation(tmpSumListe).ToArray();
-            this.CoreBlockArray = _createBlockInformation(inBuildingBLockList).ToArray();
+            this.CoreBlockArray = _createBlockInformation(inBuildingBlockList).ToArray();
         }
 
         private static List<BlockInformation> _createBlockInformation(List<Vector2> inPositionBlockList)
@@ -51,7 +51,7 @@ namespace HexagonGameProject.Data.Code.Model
             // Columns are grouped by x and sorted left to right.
             var tmpColumns = inPositionBlockList.GroupBy(inItem => inItem.x).OrderBy(inItem => inItem.Key).ToList();
 
-            List<BlockInformation> tmpInforamtionList = new List<BlockInformation>();
+            List<BlockInformation> tmpInformationList = new List<BlockInformation>();
             foreach (var tmpColumn in tmpColumns)
             {
                 int tmpMinY = (int)tmpColumn.Min(inItem => inItem.y);
@@ -64,10 +64,10 @@ namespace HexagonGameProject.Data.Code.Model
                 if (tmpInformation.YStart % 2 == 0)
                     tmpInformation = new BlockInformation(tmpInformation.X, tmpInformation.YStart, tmpInformation.YLength);
 
-                tmpInforamtionList.Add(tmpInformation);
+                tmpInformationList.Add(tmpInformation);
             }
 
-            return tmpInforamtionList;
+            return tmpInformationList;
         }
     }
 

@@ -81,7 +81,7 @@ namespace HexagonGameProject.Data.Code.UI
 
         }
 
-        public void AddTopButton(string inText, Action inAction, string inHelptText = null)
+        public void AddTopButton(string inText, Action inAction, string inHelpText = null)
         {
             // Queued until the top-button container exists.
             _setValueInternaly(
@@ -92,8 +92,8 @@ namespace HexagonGameProject.Data.Code.UI
                                     tmpButton.ShortClickAction = inAction;
 
 
-                                    if (!string.IsNullOrEmpty(inHelptText))
-                                        tmpButton.SetHelpText(inHelptText);
+                                    if (!string.IsNullOrEmpty(inHelpText))
+                                        tmpButton.SetHelpText(inHelpText);
 
                                     _topButtonList.Add(tmpButton);
 

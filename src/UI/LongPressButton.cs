@@ -55,9 +55,9 @@ namespace HexagonGameProject.Data.Code.UI
             }
             else if (inEvent is InputEventScreenTouch)
             {
-                InputEventScreenTouch tmpeEvent = inEvent as InputEventScreenTouch;
+                InputEventScreenTouch tmpEvent = inEvent as InputEventScreenTouch;
                 
-                _handlePressEvent(tmpeEvent.Pressed);
+                _handlePressEvent(tmpEvent.Pressed);
             }
 
             // Passes the event on to the base input handling after the press is processed.

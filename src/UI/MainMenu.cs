@@ -76,24 +76,24 @@ namespace HexagonGameProject.Data.Code.UI
         {
             _backgroundMap.SizeChanged();
 
-            var tmpWiewPort = GetViewportRect().Size;
+            var tmpViewport = GetViewportRect().Size;
 
             // Viewport split into one more row than buttons, leaving half a row free above and
             // below.
-            Vector2 tmpButtonSize = tmpWiewPort / new Vector2(2, _buttonList.Count + 1);
+            Vector2 tmpButtonSize = tmpViewport / new Vector2(2, _buttonList.Count + 1);
 
             float tmpButtonStartPos = tmpButtonSize.y / 2;
 
             foreach (MenuLongClickButton tmpButton in _buttonList)
             {
-                tmpButton.RectPosition = new Vector2(tmpWiewPort.x / 6, tmpButtonStartPos);
+                tmpButton.RectPosition = new Vector2(tmpViewport.x / 6, tmpButtonStartPos);
                 // Dividing by 0.75 and 1.5 makes each button 2/3 of the viewport wide and 2/3 of a
                 // row high.
                 tmpButton.SetSize(tmpButtonSize / new Vector2(0.75F, 1.5F));
 
                 tmpButtonStartPos += tmpButtonSize.y;
 
-                tmpButton.SetFontSize((int)tmpWiewPort.y / 12);
+                tmpButton.SetFontSize((int)tmpViewport.y / 12);
             }
         }
 

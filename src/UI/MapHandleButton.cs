@@ -8,15 +8,15 @@ namespace HexagonGameProject.Data.Code.UI
     /// </summary>
     public class MapHandleButton : Godot.Button
     {
-        private InputHelper _inputHeler;
+        private InputHelper _inputHelper;
 
         public MapHandleButton(InputHelper inInputHelper)
         {
-            _inputHeler = inInputHelper;
+            _inputHelper = inInputHelper;
         }
         public override void _Input(InputEvent inEvent)
         {
-            _inputHeler.HandleMapMovementInput(inEvent);
+            _inputHelper.HandleMapMovementInput(inEvent);
             base._Input(inEvent);
         }
 

@@ -19,15 +19,15 @@ namespace HexagonGameProject.Data.Code.UI
             _container = this.GetChild(0).GetChild<VBoxContainer>(0);
         }
 
-        public void AddButton(string inText, Action inAction, string inHelptText = null)
+        public void AddButton(string inText, Action inAction, string inHelpText = null)
         {
             MenuLongClickButton tmpButton = SceneLoaderHelper.LoadMenuButton(_buttonTimerSupport);
 
             tmpButton.SetText(inText);
             tmpButton.ShortClickAction = inAction;
             
-            if (!string.IsNullOrEmpty(inHelptText))
-                tmpButton.SetHelpText(inHelptText);
+            if (!string.IsNullOrEmpty(inHelpText))
+                tmpButton.SetHelpText(inHelpText);
 
             _buttonList.Add(tmpButton);
 
@@ -50,21 +50,21 @@ namespace HexagonGameProject.Data.Code.UI
 
         public void Resize()
         {
-            var tmpWiewPort = OS.WindowSize;
+            var tmpViewport = OS.WindowSize;
 
             int tmpButtons = 5;
             
-            float tmpButtonWidth = tmpWiewPort.x / 2;
-            float tmpButtonHeight = tmpWiewPort.y / tmpButtons;
-            int tmpfontSize = (int)tmpButtonHeight / 3;
-            float tmpUsedHeight = tmpWiewPort.y / 7;
+            float tmpButtonWidth = tmpViewport.x / 2;
+            float tmpButtonHeight = tmpViewport.y / tmpButtons;
+            int tmpFontSize = (int)tmpButtonHeight / 3;
+            float tmpUsedHeight = tmpViewport.y / 7;
 
             // Centres the list in five slots: two buttons start at slot 1, four at slot 0.
             int tmpButtonStartPos = tmpButtons / 2 - _buttonList.Count / 2;
 
             foreach (MenuLongClickButton tmpButton in _buttonList)
             {
-                tmpButton.SetFontSize(tmpfontSize);
+                tmpButton.SetFontSize(tmpFontSize);
                 // Height uses a seventh of the window while rows are a fifth apart, leaving gaps
                 // between buttons.
                 tmpButton.SetSize(new Vector2(tmpButtonWidth, tmpUsedHeight));

@@ -41,7 +41,7 @@ namespace HexagonGameProject.Tests
                     Assert.NotNull(tmpLibrary.GetItem(tmpSlot.ItemType, null));
                 foreach (var tmpProduct in tmpBuilding.Production?.ProcessList.SelectMany(inItem => inItem.Produce()) ?? Enumerable.Empty<System.Tuple<string, int>>())
                     Assert.Contains(tmpBuilding.ItemPlacementList, inItem => inItem.ItemType == tmpProduct.Item1 && inItem.Access == InOutEnum.Output);
-                Assert.DoesNotContain("{{", string.Join("", HelptextBuilder.BuilingHoverText(tmpName, tmpMap)));
+                Assert.DoesNotContain("{{", string.Join("", HelptextBuilder.BuildingHoverText(tmpName, tmpMap)));
                 // Plantable objects load with their grow stages.
                 if (!string.IsNullOrEmpty(tmpBuilding.CreateType) && tmpBuilding.Type != BuildingTypeEnum.Mine)
                     Assert.NotEmpty(GameObjectHelper.GetStringListFromConfig(tmpLibrary.GetDictionaryFromConfig("WorldObjects/" + tmpBuilding.CreateType), "action", "Grow"));

@@ -76,7 +76,7 @@ namespace HexagonGameProject.Tests
                 tmpState.Process(0.1f);
                 Assert.False(tmpState.HasMaterial());
             }
-            Assert.Equal(1, tmpState.UsedBUildingmaterial);
+            Assert.Equal(1, tmpState.UsedBuildingMaterial);
         }
 
         [Fact]
