@@ -13,31 +13,31 @@ namespace HexagonGameProject.Data.Code
     /// The pile lock is taken when the chain is built, not when the NPC arrives. The NPC walks to
     /// the pile, picks up, returns to the building and uses the item.
     /// </summary>
-    public static GameAction PickupAndUseItem(string inItemKey, INpcSlime npc, Building _building)
+    public static GameAction PickupAndUseItem(string inItemKey, INpcSlime inNpc, Building inBuilding)
     {
-      RemoveLockToken tmpLockToken                       = _building.Map.ItemLockHelper.Lock(_building.GetPlacementPositionForItem(inItemKey), ItemLockEnum.RemoveItemFromPile);
+      RemoveLockToken tmpLockToken                       = inBuilding.Map.ItemLockHelper.Lock(inBuilding.GetPlacementPositionForItem(inItemKey), ItemLockEnum.RemoveItemFromPile);
       tmpLockToken.Message                               = "from PickupAndUseItem";
-      return new GoToMapTileAction((INpcSlime)npc, _building.Map, _building.GetPlacementPositionForItem(inItemKey))
-            .Then(new PickUpItemAction((INpcSlime)npc, _building.Map, tmpLockToken))
+      return new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.GetPlacementPositionForItem(inItemKey))
+            .Then(new PickUpItemAction((INpcSlime)inNpc, inBuilding.Map, tmpLockToken))
             .Then(new WaitAction(0.5f))
-            .Then(new GoToMapTileAction((INpcSlime)npc, _building.Map, _building.Position))
+            .Then(new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.Position))
             .Then(new WaitAction(0.2f))
-            .Then(new NPCUseItemAction(npc, true));
+            .Then(new NPCUseItemAction(inNpc, true));
     }
 
     /// <summary>
     /// Same lock kind as for pickup. After a wiggle the NPC hands the item to the building, then
     /// walks back.
     /// </summary>
-    public static GameAction PlaceItemOnBuilding(string inItemKey, INpcSlime npc, Building _building)
+    public static GameAction PlaceItemOnBuilding(string inItemKey, INpcSlime inNpc, Building inBuilding)
     {
-      RemoveLockToken tmpLockToken                       = _building.Map.ItemLockHelper.Lock(_building.GetPlacementPositionForItem(inItemKey), ItemLockEnum.RemoveItemFromPile);
+      RemoveLockToken tmpLockToken                       = inBuilding.Map.ItemLockHelper.Lock(inBuilding.GetPlacementPositionForItem(inItemKey), ItemLockEnum.RemoveItemFromPile);
       tmpLockToken.Message                               = "from PlaceItemOnBuilding";
-      return new GoToMapTileAction((INpcSlime)npc, _building.Map, _building.GetPlacementPositionForItem(inItemKey))
-            .Then(new NPCWiggleAnimation(npc, 0.6f, 3))
-            .Then(new NPCAddItemToBuilding(npc, _building, inItemKey, tmpLockToken))
+      return new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.GetPlacementPositionForItem(inItemKey))
+            .Then(new NPCWiggleAnimation(inNpc, 0.6f, 3))
+            .Then(new NPCAddItemToBuilding(inNpc, inBuilding, inItemKey, tmpLockToken))
             .Then(new WaitAction(0.5f))
-            .Then(new GoToMapTileAction((INpcSlime)npc, _building.Map, _building.Position))
+            .Then(new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.Position))
             .Then(new WaitAction(0.2f));
     }
   }

@@ -151,14 +151,14 @@ namespace HexagonGameProject.Data.Code
             }
         }
 
-        private static string _joinListToString(List<string> tmpValueList)
+        private static string _joinListToString(List<string> inValueList)
         {
-            if (tmpValueList == null)
+            if (inValueList == null)
             {
                 return null;
             }
 
-            return string.Join("][", tmpValueList);
+            return string.Join("][", inValueList);
         }
 
 

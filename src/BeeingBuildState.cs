@@ -80,9 +80,9 @@ namespace HexagonGameProject.Data.Code
       // delivery sets it again.
       if (_maxBuildingProgress < _elapsedTime && _itemAdded)
       {
-        var tmpHasBuildingMaterial = _getFirstBuildingMaterial();
+        var tmpBuildingMaterial = _getFirstBuildingMaterial();
 
-        if (tmpHasBuildingMaterial == null)
+        if (tmpBuildingMaterial == null)
         {
           _itemAdded                                       = false;
           return this;
@@ -90,7 +90,7 @@ namespace HexagonGameProject.Data.Code
 
         _nothinghappenedSince                              = 0;
 
-        _updateItemInformationForBuilding(tmpHasBuildingMaterial);
+        _updateItemInformationForBuilding(tmpBuildingMaterial);
       }
 
       // Time advances once per builder, so with no builders it never moves. The +0.1 lets elapsed
@@ -223,10 +223,10 @@ namespace HexagonGameProject.Data.Code
     /// Uses one unit: lowers the cell stack limit, counts the name down, records the item and
     /// extends the allowed progress.
     /// </summary>
-    private void _updateItemInformationForBuilding(ProductionProcess tmpHasBuildingMaterial)
+    private void _updateItemInformationForBuilding(ProductionProcess inBuildingMaterial)
     {
       // Throws if no placement holds the first required resource type.
-      var tmpItemPosition                                = building.ItemPlacementList.First(inItem => inItem.ItemType == tmpHasBuildingMaterial.RequiredResources()[0].Item1);
+      var tmpItemPosition                                = building.ItemPlacementList.First(inItem => inItem.ItemType == inBuildingMaterial.RequiredResources()[0].Item1);
       var tmpCell                                        = _getCell(tmpItemPosition);
       // Lowered before the name check, so this also happens on the early return.
       tmpCell.ItemStack.MaxCount--;
@@ -253,9 +253,9 @@ namespace HexagonGameProject.Data.Code
       _maxBuildingProgress                               = ( (_buildingTime / _totalItemCount) + 0.001f ) * UsedItemList.Count;
     }
 
-    private GameTileInformation _getCell(BuildingItemPosition tmpItemPosition)
+    private GameTileInformation _getCell(BuildingItemPosition inItemPosition)
     {
-      var tmpItemLocalPosition                           = building.GetItemPositionCellVector(tmpItemPosition);
+      var tmpItemLocalPosition                           = building.GetItemPositionCellVector(inItemPosition);
       return building.Map.GetCell((int)tmpItemLocalPosition.x, (int)tmpItemLocalPosition.y);
     }
 

@@ -145,14 +145,14 @@ namespace HexagonGameProject.Data.Code
 			return null;
 		}
 
-		protected bool? _isNearRequiredMapObjects(Building inBuilding, Vector2 tmpPositionToCheck)
+		protected bool? _isNearRequiredMapObjects(Building inBuilding, Vector2 inPositionToCheck)
 		{
 			if (inBuilding.Type != BuildingTypeEnum.SearchOnMap)
 				return null;
 
 			// Needs at least five matching objects within the building's search distance.
-			if (_map.WorldObjectPositionHelper.GetItemsOrderedByDistance((int)tmpPositionToCheck.x,
-																		 (int)tmpPositionToCheck.y,
+			if (_map.WorldObjectPositionHelper.GetItemsOrderedByDistance((int)inPositionToCheck.x,
+																		 (int)inPositionToCheck.y,
 																		 null,
 																		 inBuilding.SearchType,
 																		 Settings.Get().SearchDistance(inBuilding)).Take(_minItemsToFindNearObject).Count() == _minItemsToFindNearObject)
@@ -163,7 +163,7 @@ namespace HexagonGameProject.Data.Code
 			return false;
 		}
 
-		protected bool? _isForesterNearLumberjack(string inBuildingType, Vector2 tmpPositionToCheck)
+		protected bool? _isForesterNearLumberjack(string inBuildingType, Vector2 inPositionToCheck)
 		{
 			if (inBuildingType.Contains(_foresterKey))
 			{
@@ -172,7 +172,7 @@ namespace HexagonGameProject.Data.Code
 				foreach (var tmpLumberjack in tmpLumberjackBuildingList)
 				{
 					// Distances are squared, so 120 is roughly 11 cells.
-					if (_calculateDistance(tmpLumberjack.Position, tmpPositionToCheck) < 120)
+					if (_calculateDistance(tmpLumberjack.Position, inPositionToCheck) < 120)
 					{
 						return true;
 					}
@@ -226,25 +226,25 @@ namespace HexagonGameProject.Data.Code
 		/// <summary>
 		/// Returns the squared distance without a square root; e.g. (0,0) to (3,4) gives 25.
 		/// </summary>
-		protected static double _calculateDistance(Vector2 inPositionToCheck, Vector2 tmpBuildingPosition)
+		protected static double _calculateDistance(Vector2 inPositionToCheck, Vector2 inBuildingPosition)
 		{
-			return Math.Pow(tmpBuildingPosition.x - inPositionToCheck.x, 2) + Math.Pow(tmpBuildingPosition.y - inPositionToCheck.y, 2);
+			return Math.Pow(inBuildingPosition.x - inPositionToCheck.x, 2) + Math.Pow(inBuildingPosition.y - inPositionToCheck.y, 2);
 		}
 
 		/// <summary>
 		/// Each entry is tried in order with a chance of pressure out of 100, e.g. 40 gives 40%;
 		/// zero or negative never wins and an empty result means nothing was picked.
 		/// </summary>
-		protected string _selectBuildingFromPressureList(List<Tuple<int, string>> tmpBuildingPressureList)
+		protected string _selectBuildingFromPressureList(List<Tuple<int, string>> inBuildingPressureList)
 		{
 			string tmpBuildingResult = "";
 			var tmpRandom = new Random();
 
-			foreach (var inCurrentPressure in tmpBuildingPressureList)
+			foreach (var tmpCurrentPressure in inBuildingPressureList)
 			{
-				if (tmpRandom.Next(_maxPressure) < inCurrentPressure.Item1)
+				if (tmpRandom.Next(_maxPressure) < tmpCurrentPressure.Item1)
 				{
-					tmpBuildingResult = inCurrentPressure.Item2;
+					tmpBuildingResult = tmpCurrentPressure.Item2;
 					break;
 				}
 			}

@@ -54,10 +54,10 @@ namespace HexagonGameProject.Data.Code
             }
             // Pairs each non-empty input's item type with its stack count for the production list
             // to match against recipes; empty input cells are filtered out by GetInputItems.
-            string[] addItemStackCount = GetInputItems()
+            string[] tmpAvailableItemList = GetInputItems()
                 .SelectMultiple(inItem => inItem.ItemType, inItem => _getItemPositionCell(inItem).ItemStack.Count)
                 .ToArray();
-            return Production.CanProduce(addItemStackCount);
+            return Production.CanProduce(tmpAvailableItemList);
         }
 
         public IEnumerable<BuildingItemPosition> GetInputItems()
@@ -154,8 +154,8 @@ namespace HexagonGameProject.Data.Code
         public Vector2 GetPlacementPositionForItem(string inItemType)
         {
             // Throws if no slot has this item type; with duplicate types the first slot wins.
-            var listTmp = ItemPlacementList.First(inItem => inItem.ItemType == inItemType);
-            return GetItemPositionCellVector(listTmp);
+            var tmpItemPosition = ItemPlacementList.First(inItem => inItem.ItemType == inItemType);
+            return GetItemPositionCellVector(tmpItemPosition);
         }
 
         public InOutEnum? TypeForItemPosition(Vector2 inPositionToCheck)
@@ -264,13 +264,13 @@ namespace HexagonGameProject.Data.Code
             // necessarily from this building.
             foreach (var idlePorter in Nation.GetIdlePorterToTransport().Take(3))
             {
-                var buildingAction = new NPCPorterAction(Map, idlePorter);
+                var porterAction = new NPCPorterAction(Map, idlePorter);
 
-                var buildingAndPositionToTransport = buildingAction.FindNextItemToTransport();
+                var buildingAndPositionToTransport = porterAction.FindNextItemToTransport();
 
                 if (buildingAndPositionToTransport != null)
                 {
-                    GameAction action = buildingAction.StartTransportItemToBuilding(buildingAndPositionToTransport);
+                    GameAction action = porterAction.StartTransportItemToBuilding(buildingAndPositionToTransport);
                     if (action is GoToMapTileAction)
                     {
                         idlePorter.SetNewAction(action);

@@ -13,43 +13,43 @@ namespace HexagonGameProject.Data.Code {
         /// back to the static config cache when it is null.
         /// </summary>
         public static Building FromConfig(string inConfig, GameMapInformation inMap, NewBuildingState inState = NewBuildingState.New) {
-            var buildingType = new Building(inMap);
+            var tmpBuilding = new Building(inMap);
             var tmpConfig = inMap.AssetLibrary?.GetDictionaryFromConfig(inConfig) ?? GameObjectHelper.GetDictionaryFromConfig(inConfig);
 
-            buildingType.OffsetX = tmpConfig.GetIntFromConfig("position", "OffsetX");
-            buildingType.OffsetY = tmpConfig.GetIntFromConfig("position", "OffsetY");
-            buildingType.BuildTile = tmpConfig.GetEnumFromConfig("position", "TileType", TileEnum.Grass);
+            tmpBuilding.OffsetX = tmpConfig.GetIntFromConfig("position", "OffsetX");
+            tmpBuilding.OffsetY = tmpConfig.GetIntFromConfig("position", "OffsetY");
+            tmpBuilding.BuildTile = tmpConfig.GetEnumFromConfig("position", "TileType", TileEnum.Grass);
 
-            buildingType.Type = tmpConfig.GetEnumFromConfig("action", "Type", BuildingTypeEnum.SearchOnMap);
-            buildingType.SearchType = tmpConfig.GetStringFromConfig("action", "SearchType", "Tree");
-            buildingType.CreateType = tmpConfig.GetStringFromConfig("action", "CreateType");
-            buildingType.WorkRange = tmpConfig.GetIntFromConfig("action", "WorkRange", 12);
+            tmpBuilding.Type = tmpConfig.GetEnumFromConfig("action", "Type", BuildingTypeEnum.SearchOnMap);
+            tmpBuilding.SearchType = tmpConfig.GetStringFromConfig("action", "SearchType", "Tree");
+            tmpBuilding.CreateType = tmpConfig.GetStringFromConfig("action", "CreateType");
+            tmpBuilding.WorkRange = tmpConfig.GetIntFromConfig("action", "WorkRange", 12);
 
             // The config value is inverted, so Scale = 2 in the file gives 0.5 here; a Scale of 0
             // gives infinity.
-            buildingType.Scale = 1f / tmpConfig.GetFloatFromConfig("visuals", "Scale", 1f);
+            tmpBuilding.Scale = 1f / tmpConfig.GetFloatFromConfig("visuals", "Scale", 1f);
             var baseTexture = tmpConfig.GetStringFromConfig("visuals", "BaseTexture");
 
-            buildingType.FlagOffsetX = tmpConfig.GetIntFromConfig("visuals", "FlagOffsetX", 10);
-            buildingType.FlagOffsetY = tmpConfig.GetIntFromConfig("visuals", "FlagOffsetY", 30);
+            tmpBuilding.FlagOffsetX = tmpConfig.GetIntFromConfig("visuals", "FlagOffsetX", 10);
+            tmpBuilding.FlagOffsetY = tmpConfig.GetIntFromConfig("visuals", "FlagOffsetY", 30);
 
             if (!string.IsNullOrEmpty(baseTexture)) {
-                buildingType.BaseTexture = ResourceLoader.Load("res://Data/" + baseTexture) as Texture;
+                tmpBuilding.BaseTexture = ResourceLoader.Load("res://Data/" + baseTexture) as Texture;
             }
 
-            buildingType.Name = inConfig;
+            tmpBuilding.Name = inConfig;
             if (!string.IsNullOrEmpty(tmpConfig.GetStringFromConfig("action", "Production"))) {
-                buildingType.Production = new ProductionProcessList(tmpConfig.GetStringFromConfig("action", "Production"));
+                tmpBuilding.Production = new ProductionProcessList(tmpConfig.GetStringFromConfig("action", "Production"));
             }
 
             // The build state needs the "Build" section; a config without it throws in
             // LoadBuildingMaterialList.
-            _loadBuildingState(buildingType, tmpConfig, inState);
-            _loadBuildingItemPlacementPositions(buildingType, tmpConfig);
+            _loadBuildingState(tmpBuilding, tmpConfig, inState);
+            _loadBuildingItemPlacementPositions(tmpBuilding, tmpConfig);
 
-            _loadBuildingTileSize(buildingType, tmpConfig);
+            _loadBuildingTileSize(tmpBuilding, tmpConfig);
 
-            return buildingType;
+            return tmpBuilding;
         }
 
         private static void _loadBuildingTileSize(Building inBuilding, Dictionary<string, Dictionary<string, string>> inConfig) {
@@ -103,17 +103,17 @@ namespace HexagonGameProject.Data.Code {
             return materialList;
         }
 
-        private static void _loadBuildingItemPlacementPositions(Building inBuilding, Dictionary<string, Dictionary<string, string>> tmpConfig) {
+        private static void _loadBuildingItemPlacementPositions(Building inBuilding, Dictionary<string, Dictionary<string, string>> inConfig) {
             // Every section whose name starts with "ItemPlacement" describes one pile slot next to
             // the building.
-            var tmpItemPlacementList = tmpConfig.Keys.Where(inItem => inItem.StartsWith("ItemPlacement")).ToList();
+            var tmpItemPlacementList = inConfig.Keys.Where(inItem => inItem.StartsWith("ItemPlacement")).ToList();
 
             foreach (var tmpItemPlacement in tmpItemPlacementList) {
                 var tmpBuildingItemPosition = new BuildingItemPosition {
-                    ItemType = tmpConfig.GetStringFromConfig(tmpItemPlacement, "Item"),
-                    OffsetX = short.Parse(tmpConfig.GetStringFromConfig(tmpItemPlacement, "OffsetX", "0")),
-                    OffsetY = short.Parse(tmpConfig.GetStringFromConfig(tmpItemPlacement, "OffsetY", "0")),
-                    Access = tmpConfig.GetEnumFromConfig<InOutEnum>(tmpItemPlacement, "Type")
+                    ItemType = inConfig.GetStringFromConfig(tmpItemPlacement, "Item"),
+                    OffsetX = short.Parse(inConfig.GetStringFromConfig(tmpItemPlacement, "OffsetX", "0")),
+                    OffsetY = short.Parse(inConfig.GetStringFromConfig(tmpItemPlacement, "OffsetY", "0")),
+                    Access = inConfig.GetEnumFromConfig<InOutEnum>(tmpItemPlacement, "Type")
                 };
                 // The slot capacity comes from the item's own MaxCount, not from the config
                 // section.
@@ -162,8 +162,8 @@ namespace HexagonGameProject.Data.Code {
         /// <summary>
         /// Returns null for cells outside the map so callers treat them as blocked.
         /// </summary>
-        private static GameTileInformation _getCellForPosition(Building inBuildingType, Vector2 tmpVector) {
-            var tmpLookupVector = inBuildingType.GetRelativePositionToBuilding(tmpVector);
+        private static GameTileInformation _getCellForPosition(Building inBuildingType, Vector2 inVector) {
+            var tmpLookupVector = inBuildingType.GetRelativePositionToBuilding(inVector);
             
             if (!inBuildingType.Map.IsPositionValidCell(tmpLookupVector.x, tmpLookupVector.y)) {
                 return null;

@@ -13,7 +13,7 @@ namespace HexagonGameProject.Data.Code
     {
         private List<Vector2> _currentPath;
         private int nextPathPos = 0;
-        private INpcSlime _parent;
+        private INpcSlime _npc;
         private GameMapInformation _map;
         private float _movementoverflow;
         private bool _onlySideways = false;
@@ -22,7 +22,7 @@ namespace HexagonGameProject.Data.Code
         public CellMoveObject( List<Vector2> inPath, INpcSlime inNpc, GameMapInformation inMap )
         {
             _currentPath = inPath;
-            _parent = inNpc;
+            _npc = inNpc;
             _map = inMap;
 
             // For paths with fewer than three tiles, the first tile is checked up front, so an NPC
@@ -53,12 +53,12 @@ namespace HexagonGameProject.Data.Code
 
             // The NPC's tile position changes before the sprite arrives, so other logic sees the
             // destination tile right away.
-            _parent.CurrentPosition = _currentPath[nextPathPos];
+            _npc.CurrentPosition = _currentPath[nextPathPos];
             
             _pixelTarget = _map.TileToPixel(_currentPath[nextPathPos]);
             // The sprite offset is subtracted so that the target is compared in the same space as
-            // _parent.Offset.
-            _pixelTarget = new Vector2(_pixelTarget.x - _parent.GameObject.OffsetX, _pixelTarget.y - _parent.GameObject.OffsetY);
+            // _npc.Offset.
+            _pixelTarget = new Vector2(_pixelTarget.x - _npc.GameObject.OffsetX, _pixelTarget.y - _npc.GameObject.OffsetY);
 
             if ( _onlySideways )
             {
@@ -82,30 +82,30 @@ namespace HexagonGameProject.Data.Code
             // the next frame. The axis is chosen again for each step.
             while (_movementoverflow > 1)
             {
-                Vector2 tmpTarget = _parent.Offset - _pixelTarget;
+                Vector2 tmpTarget = _npc.Offset - _pixelTarget;
                 tmpTarget = new Vector2(Math.Abs(tmpTarget.x), Math.Abs(tmpTarget.y));
 
                 if (tmpTarget.x > tmpTarget.y)
                 {
-                    int tmpMoveX = (int)Math.Min(1.0f,  Math.Abs(_pixelTarget.x - _parent.Offset.x));
-                    if (_pixelTarget.x < _parent.Offset.x)
+                    int tmpMoveX = (int)Math.Min(1.0f,  Math.Abs(_pixelTarget.x - _npc.Offset.x));
+                    if (_pixelTarget.x < _npc.Offset.x)
                     {
                         tmpMoveX *= -1;
                     }
-                    _parent.UpdateOffset(new Vector2(_parent.Offset.x + tmpMoveX, _parent.Offset.y ));
-                    if ((_parent as NPCSlime).DisplaySprite != null)
+                    _npc.UpdateOffset(new Vector2(_npc.Offset.x + tmpMoveX, _npc.Offset.y ));
+                    if ((_npc as NPCSlime).DisplaySprite != null)
                     {
-                        (_parent as NPCSlime).TextureMap.SetTextureForMovement((_parent as NPCSlime).DisplaySprite, new Vector2(tmpMoveX, 0));
+                        (_npc as NPCSlime).TextureMap.SetTextureForMovement((_npc as NPCSlime).DisplaySprite, new Vector2(tmpMoveX, 0));
                     }
                 }
                 else
                 {
-                    int tmpMoveY = (int)Math.Min(1.0f, Math.Abs(_pixelTarget.y - _parent.Offset.y));
-                    if (_pixelTarget.y < _parent.Offset.y)
+                    int tmpMoveY = (int)Math.Min(1.0f, Math.Abs(_pixelTarget.y - _npc.Offset.y));
+                    if (_pixelTarget.y < _npc.Offset.y)
                     {
                         tmpMoveY *= -1;
                     }
-                    _parent.UpdateOffset(new Vector2(_parent.Offset.x, _parent.Offset.y + tmpMoveY ));
+                    _npc.UpdateOffset(new Vector2(_npc.Offset.x, _npc.Offset.y + tmpMoveY ));
 
                 }
 
@@ -124,14 +124,14 @@ namespace HexagonGameProject.Data.Code
         private void _moveSideways()
         {
             int tmpDiffX = (int)_movementoverflow;
-            tmpDiffX = Math.Min(tmpDiffX, (int)Math.Abs(_pixelTarget.x - _parent.Offset.x));
+            tmpDiffX = Math.Min(tmpDiffX, (int)Math.Abs(_pixelTarget.x - _npc.Offset.x));
             _movementoverflow -= tmpDiffX;
-            if ( _pixelTarget.x < _parent.Offset.x )
+            if ( _pixelTarget.x < _npc.Offset.x )
             {
                 tmpDiffX *= -1;
             }
-            (_parent as NPCSlime).TextureMap.SetTextureForMovement((_parent as NPCSlime).DisplaySprite, new Vector2(tmpDiffX, 0));
-            _parent.UpdateOffset(new Vector2(_parent.Offset.x + tmpDiffX, _parent.Offset.y ));
+            (_npc as NPCSlime).TextureMap.SetTextureForMovement((_npc as NPCSlime).DisplaySprite, new Vector2(tmpDiffX, 0));
+            _npc.UpdateOffset(new Vector2(_npc.Offset.x + tmpDiffX, _npc.Offset.y ));
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace HexagonGameProject.Data.Code
         private bool _checkIfMovementTargetIsReached()
         {
             _pixelTarget = _map.TileToPixel(_currentPath[nextPathPos]);
-            _pixelTarget = new Vector2(_pixelTarget.x - _parent.GameObject.OffsetX, _pixelTarget.y - _parent.GameObject.OffsetY);
+            _pixelTarget = new Vector2(_pixelTarget.x - _npc.GameObject.OffsetX, _pixelTarget.y - _npc.GameObject.OffsetY);
 
             if ( _currentTargetReached())
             {
@@ -154,17 +154,17 @@ namespace HexagonGameProject.Data.Code
 
                 // Z-order and sideways mode are only updated when there is a sprite. Without one,
                 // _onlySideways keeps its earlier value.
-                if ((_parent as NPCSlime).DisplaySprite != null)
+                if ((_npc as NPCSlime).DisplaySprite != null)
                 {
 
-                    ((_parent as NPCSlime).DisplaySprite as Node2D).ZIndex = SpriteHelper.CalculateZIndex((int)_pixelTarget.x, (int)_pixelTarget.y) + 1;
+                    ((_npc as NPCSlime).DisplaySprite as Node2D).ZIndex = SpriteHelper.CalculateZIndex((int)_pixelTarget.x, (int)_pixelTarget.y) + 1;
 
                     _pixelTarget = _map.TileToPixel(_currentPath[nextPathPos]);
-                    _pixelTarget = new Vector2(_pixelTarget.x - _parent.GameObject.OffsetX, _pixelTarget.y - _parent.GameObject.OffsetY);
+                    _pixelTarget = new Vector2(_pixelTarget.x - _npc.GameObject.OffsetX, _pixelTarget.y - _npc.GameObject.OffsetY);
 
                     // Rows are compared as integers, so a fractional y difference still counts as
                     // the same row.
-                    _onlySideways = (int)_parent.Offset.y == (int)_pixelTarget.y;
+                    _onlySideways = (int)_npc.Offset.y == (int)_pixelTarget.y;
                 }
                 
             }
@@ -176,7 +176,7 @@ namespace HexagonGameProject.Data.Code
         {
             // Truncating to int means "reached" allows up to one pixel of difference in each
             // direction.
-            return (int)_parent.Offset.x == (int)_pixelTarget.x && (int)_parent.Offset.y == (int)_pixelTarget.y;
+            return (int)_npc.Offset.x == (int)_pixelTarget.x && (int)_npc.Offset.y == (int)_pixelTarget.y;
         }
     }
 }

@@ -51,9 +51,9 @@ namespace HexagonGameProject.Data.Code {
             _addCountToDictionary(inKey, _logCounter, 1);
         }
 
-        private static void _addCountToDictionary(string inKey, Dictionary<string, long> tmpLogDictionary, long inAmountToAdd) {
-            tmpLogDictionary.TryGetValue(inKey, out long tmpCount);
-            tmpLogDictionary[inKey] = tmpCount + inAmountToAdd;
+        private static void _addCountToDictionary(string inKey, Dictionary<string, long> inLogDictionary, long inAmountToAdd) {
+            inLogDictionary.TryGetValue(inKey, out long tmpCount);
+            inLogDictionary[inKey] = tmpCount + inAmountToAdd;
         }
 
         /// <summary>

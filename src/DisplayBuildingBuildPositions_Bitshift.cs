@@ -47,9 +47,9 @@ namespace HexagonGameProject.Data.Code
 
     public override void ActionOnPosition(Vector2 inPosition)
     {
-      ActionOnPosition(inPosition, (tmpOffsetX, tmpOffsetY) =>
+      ActionOnPosition(inPosition, (inOffsetX, inOffsetY) =>
       {
-        _infoTileMap?.SetCell(tmpOffsetX + (int)inPosition.x, tmpOffsetY + (int)inPosition.y, 5, false, false, false, null);
+        _infoTileMap?.SetCell(inOffsetX + (int)inPosition.x, inOffsetY + (int)inPosition.y, 5, false, false, false, null);
       });
     }
     public void ActionOnPosition(Vector2 inPosition, Action<int, int> inActionWhenBuildingAllowed)
@@ -74,7 +74,7 @@ namespace HexagonGameProject.Data.Code
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    private bool _canBuildBuildingAtPosition(long[] tmpHelpArray, BlockInformation[] inBitBlockArray, int inX, int inY)
+    private bool _canBuildBuildingAtPosition(long[] inHelpArray, BlockInformation[] inBitBlockArray, int inX, int inY)
     {
       int tmpOffsetXBasedOnStartY     = inX + (inY % 2);
       for (int tmpRun = inBitBlockArray.Length-1; tmpRun >= 0; tmpRun--)
@@ -83,7 +83,7 @@ namespace HexagonGameProject.Data.Code
         int tmpXValue                        = tmpBlockInformation.X + tmpOffsetXBasedOnStartY;
         int tmpYValue                        = tmpBlockInformation.YStart + inY;
         long tmpBitChange                    = (1L << tmpBlockInformation.YLength) - 1;
-        if (((tmpHelpArray[tmpXValue] >> tmpYValue) & tmpBitChange) != 0)
+        if (((inHelpArray[tmpXValue] >> tmpYValue) & tmpBitChange) != 0)
         {
           return false;
         }
@@ -91,18 +91,18 @@ namespace HexagonGameProject.Data.Code
       return true;
     }
 
-    public long[] CreateLongHelpArrayForBuildingSurround(int tmpXStart, int tmpYStart)
+    public long[] CreateLongHelpArrayForBuildingSurround(int inXStart, int inYStart)
     {
       // A surrounding cell is free only with no item, node, building or game object, and a base
       // tile other than 0.
-      return CreateLongHelpArray(tmpXStart, tmpYStart, _buildingInfo, (inCell) => inCell.ItemStack == null && inCell.ObjectNode == null && inCell.BuildingObject == null && inCell.GameObject == null && inCell.BaseTile != 0);
+      return CreateLongHelpArray(inXStart, inYStart, _buildingInfo, (inCell) => inCell.ItemStack == null && inCell.ObjectNode == null && inCell.BuildingObject == null && inCell.GameObject == null && inCell.BaseTile != 0);
     }
     /// <summary>
     /// 64 columns start fully blocked; only cells inside the map that pass the predicate are
     /// cleared. Column 0 and bit 0 lie ArrayBlockListOffset before the start, e.g. start x 10 with
     /// offset 2 makes column 0 map x 8. Size plus twice the offset must fit in 64 bits.
     /// </summary>
-    public static long[] CreateLongHelpArray(int tmpXStart, int tmpYStart, Building inBuildingInfo, Func<GameTileInformation, bool> inCellIsTraversable)
+    public static long[] CreateLongHelpArray(int inXStart, int inYStart, Building inBuildingInfo, Func<GameTileInformation, bool> inCellIsTraversable)
     {
       long[] tmpHelpArray                                = new long[64];
       for (int tmpHelpRun = 0; tmpHelpRun < tmpHelpArray.Length; tmpHelpRun++)
@@ -116,20 +116,20 @@ namespace HexagonGameProject.Data.Code
       GameMapInformation tmpMap                          = inBuildingInfo.Map;
 
       // Zum Prüfen muss auch das was angrenzt noch mit geprüft werden.
-      int tmpHeightBorder                                = Math.Min(tmpMap.Height, tmpYStart + tmpWidthLeftBorder + tmpWidthRightBorder);
-      int tmpWidthBorder                                 = Math.Min(tmpMap.Width, tmpXStart + tmpWidthLeftBorder + tmpWidthRightBorder);
+      int tmpHeightBorder                                = Math.Min(tmpMap.Height, inYStart + tmpWidthLeftBorder + tmpWidthRightBorder);
+      int tmpWidthBorder                                 = Math.Min(tmpMap.Width, inXStart + tmpWidthLeftBorder + tmpWidthRightBorder);
 
-      int tmpWidthStart                                  = Math.Max(0, tmpXStart - tmpWidthRightBorder);
-      int tmpHeightStart                                 = Math.Max(0, tmpYStart - tmpWidthRightBorder);
+      int tmpWidthStart                                  = Math.Max(0, inXStart - tmpWidthRightBorder);
+      int tmpHeightStart                                 = Math.Max(0, inYStart - tmpWidthRightBorder);
       for (int tmpWidth = tmpWidthStart; tmpWidth < tmpWidthBorder; tmpWidth++)
         for (int tmpHeight = tmpHeightStart; tmpHeight < tmpHeightBorder; tmpHeight++)
         {
           GameTileInformation tmpCell                    = tmpMap.GetCell(tmpWidth, tmpHeight);
           if (inCellIsTraversable(tmpCell))
           {
-            int tmpWidthBitOffset                        = tmpHeight - tmpYStart + tmpWidthRightBorder;
+            int tmpWidthBitOffset                        = tmpHeight - inYStart + tmpWidthRightBorder;
             // Clears only that row's bit in the column.
-            tmpHelpArray[tmpWidth - tmpXStart + tmpWidthRightBorder] &= ~((long)1 << tmpWidthBitOffset);
+            tmpHelpArray[tmpWidth - inXStart + tmpWidthRightBorder] &= ~((long)1 << tmpWidthBitOffset);
           }
         }
 

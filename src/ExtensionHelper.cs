@@ -11,8 +11,8 @@ namespace HexagonGameProject.Data.Code {
         public static int For<T>(this IEnumerable<T> inEnumerator, int inForCount, Action<T> inAction) {
             var tmpIndex = 0;
 
-            foreach (var tmpCrop in inEnumerator) {
-                inAction(tmpCrop);
+            foreach (var tmpItem in inEnumerator) {
+                inAction(tmpItem);
                 tmpIndex++;
 
                 if (tmpIndex >= inForCount) {

@@ -98,9 +98,9 @@ public class GameMapInformation : ISaveableObject<GameSaveState>
         TileArray = new GameTileInformation[Width * Height];
         for (int i = 0; i < Width; i++)
         {
-            for (int i1 = 0; i1 < Height; i1++)
+            for (int j = 0; j < Height; j++)
             {
-                this.TileArray[this.Height * i + i1] = new GameTileInformation(this, i, i1);
+                this.TileArray[this.Height * i + j] = new GameTileInformation(this, i, j);
             }
         }
     }
@@ -267,9 +267,9 @@ public class GameMapInformation : ISaveableObject<GameSaveState>
             // Splits a budget of 300 positions per frame across actions and by weight, e.g. 2
             // actions, weight 3: 300/2/3 = 50 positions this frame. Integer division can reach 0,
             // and a Weight of 0 throws.
-            int lDevider = 300 / this._mapActionList.Count / this._mapActionList[i].Weight;
+            int lPositionCount = 300 / this._mapActionList.Count / this._mapActionList[i].Weight;
             var lCurrentAction = _mapActionList[i];
-            foreach (Vector2 lVector2 in lCurrentAction.GetPositionEnumerator().Take(lDevider))
+            foreach (Vector2 lVector2 in lCurrentAction.GetPositionEnumerator().Take(lPositionCount))
             {
                 lCurrentAction.ActionOnPosition(lVector2);
             }

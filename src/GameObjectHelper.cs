@@ -67,15 +67,15 @@ namespace HexagonGameProject.Data.Code {
         }
 
         private static void _addToDictionary(ConfigFile inConfigFile, string inConfigName) {
-            var tmpItem = new Dictionary<string, Dictionary<string, string>>();
-            _configDictionary.Add(inConfigName, tmpItem);
+            var tmpConfig = new Dictionary<string, Dictionary<string, string>>();
+            _configDictionary.Add(inConfigName, tmpConfig);
 
-            foreach (var tmpValue in inConfigFile.GetSections()) {
+            foreach (var tmpSectionName in inConfigFile.GetSections()) {
                 var tmpSection = new Dictionary<string, string>();
-                tmpItem.Add(tmpValue, tmpSection);
+                tmpConfig.Add(tmpSectionName, tmpSection);
 
-                foreach (var tmpSectionKey in inConfigFile.GetSectionKeys(tmpValue)) {
-                    var tmpSectionValue = inConfigFile.GetValue(tmpValue, tmpSectionKey);
+                foreach (var tmpSectionKey in inConfigFile.GetSectionKeys(tmpSectionName)) {
+                    var tmpSectionValue = inConfigFile.GetValue(tmpSectionName, tmpSectionKey);
 
                     // Array values are flattened into one string joined with "][", which
                     // UnsplitList reverses.
@@ -129,8 +129,8 @@ namespace HexagonGameProject.Data.Code {
         }
 
         public static string GetStringFromConfig(this Dictionary<string, Dictionary<string, string>> inDict, string inSection, string inKey, string inDefault = "") {
-            if (inDict.TryGetValue(inSection, out var tmpActionSettings)) {
-                if (tmpActionSettings.TryGetValue(inKey, out var tmpItem)) {
+            if (inDict.TryGetValue(inSection, out var tmpSectionSettings)) {
+                if (tmpSectionSettings.TryGetValue(inKey, out var tmpItem)) {
                     return tmpItem;
                 }
             }
@@ -138,11 +138,11 @@ namespace HexagonGameProject.Data.Code {
             return inDefault;
         }
 
-        private static string _joinListToString(List<string> tmpValueList) {
-            if (tmpValueList == null) {
+        private static string _joinListToString(List<string> inValueList) {
+            if (inValueList == null) {
                 return null;
             }
-            return string.Join("][", tmpValueList);
+            return string.Join("][", inValueList);
         }
 
         public static List<string> UnsplitList(string inListString) {

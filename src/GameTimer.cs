@@ -13,9 +13,9 @@ namespace HexagonGameProject.Data.Code {
 
     public event Action<GameTimer> TickEvent;
 
-    public GameTimer(ITimerSupport inMap, float inInterval) {
+    public GameTimer(ITimerSupport inTimerParent, float inInterval) {
       _interval = inInterval;
-      TimerParent = inMap;
+      TimerParent = inTimerParent;
     }
 
     public void Process(float inDelta) {

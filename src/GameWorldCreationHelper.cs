@@ -64,20 +64,20 @@ namespace HexagonGameProject.Data.Code
         }
 
 
-        public static void AddWorldObjects(GameMapInformation inMap, float tmpPerlinNoiseFactor)
+        public static void AddWorldObjects(GameMapInformation inMap, float inPerlinNoiseFactor)
         {
             // Object counts scale with area: a 64 by 64 map gives 32, so 320 trees and 128 stones.
             float tmpMapScale = inMap.Width * inMap.Height / 128f;
-            TreePlantAI.PlantTrees(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 10), tmpPerlinNoiseFactor);
-            TreePlantAI.PlantStones(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 4), tmpPerlinNoiseFactor);
+            TreePlantAI.PlantTrees(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 10), inPerlinNoiseFactor);
+            TreePlantAI.PlantStones(inMap, inMap.BaseTileMap, (int)(tmpMapScale * 4), inPerlinNoiseFactor);
         }
 
 
-        public static float GenerateMap(GameMapInformation inMap, NewGameSettings inNewGameSettings, int tmpWorldSeed)
+        public static float GenerateMap(GameMapInformation inMap, NewGameSettings inNewGameSettings, int inWorldSeed)
         {
-            inMap.Seed = tmpWorldSeed;
+            inMap.Seed = inWorldSeed;
             float tmpPerlinNoiseFactor = CalculateNoiseFactor(inNewGameSettings);
-            FillMapWithGrasPerlin(inMap, tmpWorldSeed, tmpPerlinNoiseFactor);
+            FillMapWithGrasPerlin(inMap, inWorldSeed, tmpPerlinNoiseFactor);
             return tmpPerlinNoiseFactor;
         }
 
@@ -152,14 +152,14 @@ namespace HexagonGameProject.Data.Code
         public static void ReplaceBorderTiles(GameMapInformation inMap, TilePlacementHelper inTilePlacement)
         {
             Action<GameMapInformation, List<Vector2>, GameTileInformation> tmpActionOnChangedTile =
-                (inGameMap, tmpNeighborList, inCell) =>
+                (inGameMap, inNeighborList, inCell) =>
                 {
                     // Unfilled slots stay 0, which the existing comment takes as water, so edge
                     // tiles with fewer than six neighbours read water beyond the map.
                     int[] tmpSurround = new int[6]; // set default Water
-                    for (int i = tmpNeighborList.Count - 1; i >= 0; i--)
+                    for (int i = inNeighborList.Count - 1; i >= 0; i--)
                     {
-                        var tmpNeighborTile = inMap.GetCell(tmpNeighborList[i]).BaseTile;
+                        var tmpNeighborTile = inMap.GetCell(inNeighborList[i]).BaseTile;
                         tmpSurround[i] = (int)tmpNeighborTile;
                     }
 
@@ -179,30 +179,30 @@ namespace HexagonGameProject.Data.Code
         /// both branches map to the same clockwise order from top-left that the tile placement
         /// lookup expects.
         /// </summary>
-        private static List<int> _reorganizeSurroundListForTileReplacement(int tmpY, int[] tmpSurround)
+        private static List<int> _reorganizeSurroundListForTileReplacement(int inY, int[] inSurround)
         {
-            if (tmpY % 2 == 0)
+            if (inY % 2 == 0)
             {
                 return new List<int>(6)
                 {
-                    tmpSurround[4],     // topLeft
-                    tmpSurround[0],     // topRight
-                    tmpSurround[2],     // right
-                    tmpSurround[3],     // bottomRight
-                    tmpSurround[5],     // bottomLeft
-                    tmpSurround[1],     // left
+                    inSurround[4],     // topLeft
+                    inSurround[0],     // topRight
+                    inSurround[2],     // right
+                    inSurround[3],     // bottomRight
+                    inSurround[5],     // bottomLeft
+                    inSurround[1],     // left
                 };
             }
             else
             {
                 return new List<int>(6)
                 {
-                    tmpSurround[0],     // topLeft
-                    tmpSurround[4],     // topRight
-                    tmpSurround[2],     // right
-                    tmpSurround[3],     // bottomRight
-                    tmpSurround[1],     // bottomLeft
-                    tmpSurround[5],     // left
+                    inSurround[0],     // topLeft
+                    inSurround[4],     // topRight
+                    inSurround[2],     // right
+                    inSurround[3],     // bottomRight
+                    inSurround[1],     // bottomLeft
+                    inSurround[5],     // left
                 };
             }
         }
@@ -550,24 +550,24 @@ namespace HexagonGameProject.Data.Code
 
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        private static bool _checkReverseBorderCell(GameMapInformation inMap, Action<GameMapInformation, List<Vector2>, GameTileInformation> inActionOnTile, Queue<Vector2> inUpdateQueue, TileEnum tmpCurrentTileType, bool inChangedBefore,
-                                             GameTileInformation tmpCell)
+        private static bool _checkReverseBorderCell(GameMapInformation inMap, Action<GameMapInformation, List<Vector2>, GameTileInformation> inActionOnTile, Queue<Vector2> inUpdateQueue, TileEnum inCurrentTileType, bool inChangedBefore,
+                                             GameTileInformation inCell)
         {
-            if (tmpCurrentTileType != tmpCell.BaseTile)
+            if (inCurrentTileType != inCell.BaseTile)
             {
                 inChangedBefore = true;
-                _runActionOnTileAndUpdateQueue(inMap, inActionOnTile, inUpdateQueue, tmpCell.x, tmpCell.y, tmpCell);
+                _runActionOnTileAndUpdateQueue(inMap, inActionOnTile, inUpdateQueue, inCell.x, inCell.y, inCell);
             }
 
             return inChangedBefore;
         }
 
 
-        private static void _runActionOnTileAndUpdateQueue(GameMapInformation inMap, Action<GameMapInformation, List<Vector2>, GameTileInformation> inActionOnTile, Queue<Vector2> tmpUpdateQueue, int tmpX, int tmpY,
+        private static void _runActionOnTileAndUpdateQueue(GameMapInformation inMap, Action<GameMapInformation, List<Vector2>, GameTileInformation> inActionOnTile, Queue<Vector2> inUpdateQueue, int inX, int inY,
                                                     GameTileInformation inCell)
         {
             TileEnum tmpCurrentType = inCell.BaseTile;
-            var tmpNeighborCells = PathHelper.NeighbourCellList(new Vector2(tmpX, tmpY), inMap);
+            var tmpNeighborCells = PathHelper.NeighbourCellList(new Vector2(inX, inY), inMap);
 
             inActionOnTile(inMap, tmpNeighborCells, inCell);
 
@@ -577,7 +577,7 @@ namespace HexagonGameProject.Data.Code
             {
                 foreach (var tmpNeighborCell in tmpNeighborCells)
                 {
-                    tmpUpdateQueue.Enqueue(tmpNeighborCell);
+                    inUpdateQueue.Enqueue(tmpNeighborCell);
                 }
             }
         }

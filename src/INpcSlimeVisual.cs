@@ -8,7 +8,7 @@ namespace HexagonGameProject.Data.Code
     public interface INpcSlimeVisual
     {
         /// <summary>
-        /// Set the visibility state of the icon that is displayed above the npc. Usually used to display which item the npc booster carries with him
+        /// Set the visibility state of the icon that is displayed above the npc. Usually used to display which item the npc porter carries with him
         /// </summary>
         /// <param name="inTexture"></param>
         void SetWorkerIcon(Texture inTexture);

@@ -247,10 +247,10 @@ namespace HexagonGameProject.Data.Code
             return new Vector2();
         }
 
-        private void _handleMouseInput(InputEventMouse tmpInputEvent)
+        private void _handleMouseInput(InputEventMouse inInputEvent)
 
         {
-            if (!(tmpInputEvent is InputEventMouseButton tmpMouseEvent))
+            if (!(inInputEvent is InputEventMouseButton tmpMouseEvent))
             {
                 return;
             }
@@ -350,12 +350,12 @@ namespace HexagonGameProject.Data.Code
             tmpLayer.Scale = tmpLayer.Scale * inValue;
         }
 
-        private void _setViewportForZoomAndMouseCursor(float inValue, CanvasLayer inMap)
+        private void _setViewportForZoomAndMouseCursor(float inValue, CanvasLayer inLayer)
 
         {
             // zoom on mouse cursor as center
-            Vector2 tmpMousePosition = inMap.GetViewport().GetMousePosition();
-            Vector2 tmpViewportSize = inMap.GetViewport().Size;
+            Vector2 tmpMousePosition = inLayer.GetViewport().GetMousePosition();
+            Vector2 tmpViewportSize = inLayer.GetViewport().Size;
 
             var tmpNewTopLeft =
                 InputHelper.CalculateNewTopLeftPositionForZoomChange(inValue, _scale, tmpMousePosition, tmpViewportSize,
@@ -365,10 +365,10 @@ namespace HexagonGameProject.Data.Code
             _setMapPosition(tmpNewTopLeft);
         }
 
-        public void _setMapPosition(Vector2 tmpNewPosition)
+        public void _setMapPosition(Vector2 inNewPosition)
 
         {
-            _gameTileMap.Position = tmpNewPosition;
+            _gameTileMap.Position = inNewPosition;
         }
 
         /// <summary>

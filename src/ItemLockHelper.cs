@@ -68,11 +68,11 @@ namespace HexagonGameProject.Data.Code
 
                 foreach (var tmpObjectWithPosition in tmpBuildings)
                 {
-                    Item tmpBuilding = tmpObjectWithPosition.Object.ItemAtPosition(inX, inY);
+                    Item tmpBuildingItem = tmpObjectWithPosition.Object.ItemAtPosition(inX, inY);
 
-                    if (tmpBuilding != null)
+                    if (tmpBuildingItem != null)
                     {
-                        tmpItem = tmpBuilding;
+                        tmpItem = tmpBuildingItem;
                         break;
                     }
                 }
@@ -131,9 +131,9 @@ namespace HexagonGameProject.Data.Code
             return this._lockList.Where(inItem => inItem.X == inX && inItem.Y == inY);
         }
 
-        private RemoveLockToken _createRemoveToken(ItemStackLock tmpItemLock)
+        private RemoveLockToken _createRemoveToken(ItemStackLock inItemLock)
         {
-            return new RemoveLockToken(tmpItemLock, _lockList.Remove);
+            return new RemoveLockToken(inItemLock, _lockList.Remove);
         }
     }
 }

@@ -9,11 +9,11 @@ namespace HexagonGameProject.Data.Code
         /// Also saves the stack count, so item amounts survive a reload.
         /// </summary>
         protected override ObjectPositionSaveState CreateObjectPositionSaveState(
-            ObjectWithPosition<Item> tmpEntry)
+            ObjectWithPosition<Item> inEntry)
         {
-            var tmpSaveObject = base.CreateObjectPositionSaveState(tmpEntry);
+            var tmpSaveObject = base.CreateObjectPositionSaveState(inEntry);
 
-            tmpSaveObject.Count = tmpEntry.Object.Count;
+            tmpSaveObject.Count = inEntry.Object.Count;
 
             return tmpSaveObject;
         }

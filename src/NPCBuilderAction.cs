@@ -44,7 +44,7 @@ namespace HexagonGameProject.Data.Code
             return GetStartBuildingAction();
         }
 
-        private static List<Vector2> _list = new List<Vector2>();
+        private static List<Vector2> _targetPositionList = new List<Vector2>();
 
         public GameAction GetStartBuildingAction()
         {
@@ -62,7 +62,7 @@ namespace HexagonGameProject.Data.Code
                 return _getWaitAction(3);
             }
 
-            _list.Insert(0, targetPosition);
+            _targetPositionList.Insert(0, targetPosition);
 
             // Each increment must be matched by a decrement in _removeBuilderFromBuilding or in
             // NPCWorkOnBuildingAction. Otherwise later builders skip positions.

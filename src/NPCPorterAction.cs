@@ -20,11 +20,11 @@ namespace HexagonGameProject.Data.Code
 
         public override GameAction Process(float inDelta)
         {
-            Tuple<Building, Vector2?, string> tmpPath = FindNextItemToTransport();
+            Tuple<Building, Vector2?, string> tmpTransport = FindNextItemToTransport();
 
-            if (tmpPath != null)
+            if (tmpTransport != null)
             {
-                return StartTransportItemToBuilding(tmpPath);
+                return StartTransportItemToBuilding(tmpTransport);
             }
 
             GameAction tmpResult = base.Process(inDelta);
@@ -42,14 +42,14 @@ namespace HexagonGameProject.Data.Code
             return _getPorterWaitAction();
         }
 
-        public GameAction StartTransportItemToBuilding(Tuple<Building, Vector2?, string> tmpPath)
+        public GameAction StartTransportItemToBuilding(Tuple<Building, Vector2?, string> inTransport)
         {
 
-            Vector2 tmpDropPosition = tmpPath.Item1.GetPlacementPositionForItem(tmpPath.Item3);
+            Vector2 tmpDropPosition = inTransport.Item1.GetPlacementPositionForItem(inTransport.Item3);
             // If either end is already locked by another NPC, this one waits instead of competing
             // for the same pile or slot.
             if (_map.ItemLockHelper.IsItemLocked(tmpDropPosition, ItemLockEnum.AddItemToPile) ||
-               _map.ItemLockHelper.IsItemLocked(tmpPath.Item2.Value, ItemLockEnum.RemoveItemFromPile))
+               _map.ItemLockHelper.IsItemLocked(inTransport.Item2.Value, ItemLockEnum.RemoveItemFromPile))
             {
                 return _getPorterWaitAction();
             }
@@ -57,7 +57,7 @@ namespace HexagonGameProject.Data.Code
             System.Diagnostics.Stopwatch tmpStopWatch = _map.Debug.NewStopwatch();
             // Both the pickup tile and the drop tile must be reachable before any lock is taken,
             // so an unreachable job never holds a lock.
-            if (PathHelper.CalculatePathAStar(npc.CurrentPosition, tmpPath.Item2.Value, _map) == null
+            if (PathHelper.CalculatePathAStar(npc.CurrentPosition, inTransport.Item2.Value, _map) == null
                     || PathHelper.CalculatePathAStar(npc.CurrentPosition, tmpDropPosition, _map) == null)
             {
                 _map.Debug.AddTime(tmpStopWatch, "NPC_CalculatePath PorterAction");
@@ -67,16 +67,16 @@ namespace HexagonGameProject.Data.Code
 
             // Locks both ends before setting off. PickUpItemAction and NPCAddItemToBuilding each
             // receive their matching token.
-            RemoveLockToken tmpRemoveLock = _map.ItemLockHelper.Lock(tmpPath.Item2.Value, ItemLockEnum.RemoveItemFromPile);
+            RemoveLockToken tmpRemoveLock = _map.ItemLockHelper.Lock(inTransport.Item2.Value, ItemLockEnum.RemoveItemFromPile);
             tmpRemoveLock.Message = "from NPCPorterAction";
             RemoveLockToken tmpDropLock = _map.ItemLockHelper.Lock(tmpDropPosition, ItemLockEnum.AddItemToPile);
             tmpDropLock.Message = "from NPCPorterAction";
-            tmpPath.Item1.AddVisitor(npc);
-            return new GoToMapTileAction(npc, _map, tmpPath.Item2.Value)
+            inTransport.Item1.AddVisitor(npc);
+            return new GoToMapTileAction(npc, _map, inTransport.Item2.Value)
                 .Then(new WaitAction(0.5f), true)
                 .Then(new PickUpItemAction(npc, _map, tmpRemoveLock), true)
                 .Then(new GoToMapTileAction(npc, _map, tmpDropPosition), true).Then(new WaitAction(0.2f), true)
-                .Then(new NPCAddItemToBuilding(npc, tmpPath.Item1, tmpPath.Item3, tmpDropLock), true).Then(new WaitAction(0.2f), true)
+                .Then(new NPCAddItemToBuilding(npc, inTransport.Item1, inTransport.Item3, tmpDropLock), true).Then(new WaitAction(0.2f), true)
                 .Then(new NPCPorterAction(_map, npc), true);
         }
 

@@ -15,9 +15,9 @@ namespace HexagonGameProject.Data.Code {
     private float _maxWiggle;
     private static int FPS = 25;
 
-    public NPCWiggleAnimation(INpcSlime inNpc, float inIdleTime = 1.2f, int maxWiggle = 3) : base(inNpc) {
+    public NPCWiggleAnimation(INpcSlime inNpc, float inIdleTime = 1.2f, int inMaxWiggle = 3) : base(inNpc) {
       _animationDuration = inIdleTime;
-      _maxWiggle = maxWiggle;
+      _maxWiggle = inMaxWiggle;
       // Duration is scaled by the global wait multiplier before the frame list is built, so frames
       // fit the scaled time.
       _animationDuration *= Settings.Get().WaitMultiplier;
@@ -88,10 +88,10 @@ namespace HexagonGameProject.Data.Code {
     /// Fills the remaining frames with swings whose direction alternates; swing height is limited
     /// by the max wiggle setting.
     /// </summary>
-    private List<int> _getWiggleOffsetList(float tmpPos, float tmpWiggleEndTime) {
+    private List<int> _getWiggleOffsetList(float inPos, float inWiggleEndTime) {
       // Example: 0.6 s left gives 15 frames: a 6-frame swing, then a 6-frame swing back, then a
       // 2-frame swing and a lone base frame.
-      int tmpWholeWiggleTextures = (int) ((tmpWiggleEndTime - tmpPos) * FPS);
+      int tmpWholeWiggleTextures = (int) ((inWiggleEndTime - inPos) * FPS);
       List<int> tmpReturnList = new List<int>();
       int tmpDirection = 1;
       while (tmpWholeWiggleTextures > 0) {
@@ -126,10 +126,10 @@ namespace HexagonGameProject.Data.Code {
       return tmpReturnList;
     }
 
-    private float _addTextureToList(float tmpStep, float tmpPos, Texture inTexture) {
-      _preparedTextureList.Add(new Tuple<float, Texture>(tmpPos, inTexture));
-      tmpPos += tmpStep;
-      return tmpPos;
+    private float _addTextureToList(float inStep, float inPos, Texture inTexture) {
+      _preparedTextureList.Add(new Tuple<float, Texture>(inPos, inTexture));
+      inPos += inStep;
+      return inPos;
     }
   }
 }

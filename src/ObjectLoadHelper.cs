@@ -35,52 +35,52 @@ namespace HexagonGameProject.Data.Code
                     "OffsetY", 0);
 
                 var tmpTexture = ResourceLoader.Load("res://Data/" + tmpIcon) as Texture;
-                var tmpIconIcon = new Sprite
+                var tmpIconSprite = new Sprite
                 {
                     ZIndex = 1,
                     Texture = tmpTexture
                 };
-                inSlime.DisplaySprite.AddChild(tmpIconIcon);
-                inSlime.SetWorkerTypeIcon(tmpIconIcon, new Vector2(tmpIconOffsetX, tmpIconOffsetY), inWorkerType);
+                inSlime.DisplaySprite.AddChild(tmpIconSprite);
+                inSlime.SetWorkerTypeIcon(tmpIconSprite, new Vector2(tmpIconOffsetX, tmpIconOffsetY), inWorkerType);
                 inSlime.UpdateOffset(inSlime.Offset);
             }
         }
 
 
         public static Dictionary<string, Item> LoadItemDictionary(
-            Dictionary<string, Dictionary<string, string>> tmpConfig)
+            Dictionary<string, Dictionary<string, string>> inConfig)
         {
             var tmpItemDictionary = new Dictionary<string, Item>();
 
-            foreach (var tmpEntry in tmpConfig)
+            foreach (var tmpEntry in inConfig)
             {
                 var tmpItem = new Item()
                 {
                     Name = tmpEntry.Key,
                     Path = _itemsPath + tmpEntry.Key,
-                    Scale = (float)GameObjectHelper.GetDoubleFromConfig(tmpConfig, tmpEntry.Key, "Scale", 1),
-                    NpcOffsetX = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "NpcOffsetX", 0),
-                    NpcOffsetY = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "NpcOffsetY", 0),
-                    OffsetX = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "TileOffsetX", 0),
-                    OffsetY = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "TileOffsetY", 0),
-                    Type = GameObjectHelper.GetEnumFromConfig<ItemType>(tmpConfig, tmpEntry.Key, "Type",  ItemType.Item),
+                    Scale = (float)GameObjectHelper.GetDoubleFromConfig(inConfig, tmpEntry.Key, "Scale", 1),
+                    NpcOffsetX = GameObjectHelper.GetIntFromConfig(inConfig, tmpEntry.Key, "NpcOffsetX", 0),
+                    NpcOffsetY = GameObjectHelper.GetIntFromConfig(inConfig, tmpEntry.Key, "NpcOffsetY", 0),
+                    OffsetX = GameObjectHelper.GetIntFromConfig(inConfig, tmpEntry.Key, "TileOffsetX", 0),
+                    OffsetY = GameObjectHelper.GetIntFromConfig(inConfig, tmpEntry.Key, "TileOffsetY", 0),
+                    Type = GameObjectHelper.GetEnumFromConfig<ItemType>(inConfig, tmpEntry.Key, "Type",  ItemType.Item),
 
-                    AttackArea = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "AttackArea", 0),
-                    AttackDamage = GameObjectHelper.GetIntFromConfig(tmpConfig, tmpEntry.Key, "AttackDamage", 0),
-                    AttackRange = GameObjectHelper.GetStringFromConfig(tmpConfig, tmpEntry.Key, "AttackRange", "")
+                    AttackArea = GameObjectHelper.GetIntFromConfig(inConfig, tmpEntry.Key, "AttackArea", 0),
+                    AttackDamage = GameObjectHelper.GetIntFromConfig(inConfig, tmpEntry.Key, "AttackDamage", 0),
+                    AttackRange = GameObjectHelper.GetStringFromConfig(inConfig, tmpEntry.Key, "AttackRange", "")
                 };
 
                 // Config Scale is stored as its inverse, so a configured 2 gives 0.5.
                 tmpItem.Scale = 1 / tmpItem.Scale;
 
                 var tmpTexturePath =
-                    GameObjectHelper.GetStringFromConfig(tmpConfig, tmpEntry.Key, "Image", "");
+                    GameObjectHelper.GetStringFromConfig(inConfig, tmpEntry.Key, "Image", "");
                 if (!string.IsNullOrEmpty(tmpTexturePath))
                 {
                     tmpItem.BaseTexture = ResourceLoader.Load("res://Data/" + _itemsPath + "/" + tmpTexturePath) as Texture;
                 }
 
-                var tmpItemPile = GameObjectHelper.GetStringFromConfig(tmpConfig, tmpEntry.Key, "Pile", "");
+                var tmpItemPile = GameObjectHelper.GetStringFromConfig(inConfig, tmpEntry.Key, "Pile", "");
                 var tmpItemList = GameObjectHelper.UnsplitList(tmpItemPile);
                 foreach (var tmpPile in tmpItemList)
                 {

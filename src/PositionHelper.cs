@@ -20,7 +20,7 @@ namespace HexagonGameProject.Data.Code
         private HashSet<string> _objectTypeHashSet = new HashSet<string>();
 
         /// <summary>
-        /// Device entries by its buildingType
+        /// Divides entries by their building type
         /// </summary>       
         protected List<Tuple<string, List<ObjectWithPosition<T>>>> _typedDataList = new List<Tuple<string, List<ObjectWithPosition<T>>>>();
 
@@ -156,14 +156,14 @@ namespace HexagonGameProject.Data.Code
             return tmpRetval;
         }
 
-        protected virtual ObjectPositionSaveState CreateObjectPositionSaveState(ObjectWithPosition<T> tmpEntry)
+        protected virtual ObjectPositionSaveState CreateObjectPositionSaveState(ObjectWithPosition<T> inEntry)
         {
             return new ObjectPositionSaveState
             {
-                X = tmpEntry.X,
-                Y = tmpEntry.Y,
-                Name = tmpEntry.Object.Name,
-                NationId = tmpEntry.Object.Nation?.NationId
+                X = inEntry.X,
+                Y = inEntry.Y,
+                Name = inEntry.Object.Name,
+                NationId = inEntry.Object.Nation?.NationId
             };
         }
     }

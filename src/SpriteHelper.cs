@@ -4,7 +4,7 @@ namespace HexagonGameProject.Data.Code
 {
     public static class SpriteHelper
     {
-        public static Sprite CreateSprite(int inX, int inY, GameObject inBuildingObject, Node inParent)
+        public static Sprite CreateSprite(int inX, int inY, GameObject inGameObject, Node inParent)
         {
             // No parent means no sprite is made; callers must accept null.
             if (inParent == null)
@@ -14,10 +14,10 @@ namespace HexagonGameProject.Data.Code
 
             Sprite tmpSprite = new Sprite();
             // The offset moves the texture so its anchor sits on the given pixel.
-            tmpSprite.Position = new Vector2(inX - inBuildingObject.OffsetX, inY - inBuildingObject.OffsetY);
+            tmpSprite.Position = new Vector2(inX - inGameObject.OffsetX, inY - inGameObject.OffsetY);
             tmpSprite.ZIndex = CalculateZIndex(inX, inY);
-            tmpSprite.Texture = inBuildingObject.BaseTexture;
-            tmpSprite.Scale = new Vector2(inBuildingObject.Scale, inBuildingObject.Scale);
+            tmpSprite.Texture = inGameObject.BaseTexture;
+            tmpSprite.Scale = new Vector2(inGameObject.Scale, inGameObject.Scale);
             inParent.AddChild(tmpSprite);
             return tmpSprite;
         }

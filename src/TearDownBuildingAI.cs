@@ -37,20 +37,20 @@ namespace HexagonGameProject.Data.Code
 			}
 		}
 
-		private void _handleBuildingHasNothingToDo(Building tmpBuilding)
+		private void _handleBuildingHasNothingToDo(Building inBuilding)
 		{
-			if (PathHelper.FindNearestTileWithObject(tmpBuilding.Position, _map, tmpBuilding.SearchType, nation, Settings.Get().SearchDistance(tmpBuilding)) == null)
+			if (PathHelper.FindNearestTileWithObject(inBuilding.Position, _map, inBuilding.SearchType, nation, Settings.Get().SearchDistance(inBuilding)) == null)
 			{
 				// First miss only records the building; a second consecutive miss marks it for
 				// deletion.
-				if (_buildingsWithoutWork.Contains(tmpBuilding))
+				if (_buildingsWithoutWork.Contains(inBuilding))
 				{
-					_buildingsWithoutWork.Remove(tmpBuilding);
-					tmpBuilding.IsMarkedToDelete = true;
+					_buildingsWithoutWork.Remove(inBuilding);
+					inBuilding.IsMarkedToDelete = true;
 				}
 				else
 				{
-					_buildingsWithoutWork.Add(tmpBuilding);
+					_buildingsWithoutWork.Add(inBuilding);
 				}
 			}
 			else
@@ -58,7 +58,7 @@ namespace HexagonGameProject.Data.Code
 				// A boulder found again clears the building's pending miss.
 				if (_buildingsWithoutWork.Count > 0)
 				{
-					_buildingsWithoutWork.Remove(tmpBuilding);
+					_buildingsWithoutWork.Remove(inBuilding);
 				}
 			}
 		}

@@ -67,18 +67,18 @@ namespace HexagonGameProject.Data.Code
 
                     // The tile is registered with the tile map before its rule is stored, so the
                     // rule holds the tile map's id.
-                    int tmpTilemapPlaceholder = inAddTileToTileMap(tmpInfo.Key);
+                    int tmpTileId = inAddTileToTileMap(tmpInfo.Key);
 
-                    tmpPlacementHelper.AddTile(tmpInfoList, tmpTilemapPlaceholder, _getNumberForChar(tmpValueStringArray[1][0], tmpMappingTuple));
+                    tmpPlacementHelper.AddTile(tmpInfoList, tmpTileId, _getNumberForChar(tmpValueStringArray[1][0], tmpMappingTuple));
                 }
             }
 
             return tmpPlacementHelper;
         }
 
-        private static int _getNumberForChar(char inItem, IEnumerable<Tuple<char, int>> tmpMappingTuple)
+        private static int _getNumberForChar(char inItem, IEnumerable<Tuple<char, int>> inMappingTuple)
         {
-            return tmpMappingTuple.First(inTuple => inTuple.Item1 == inItem)
+            return inMappingTuple.First(inTuple => inTuple.Item1 == inItem)
                 .Item2;
         }
 

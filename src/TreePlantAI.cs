@@ -8,14 +8,14 @@ namespace HexagonGameProject.Data.Code
     {
         public static void PlantTrees(GameMapInformation inMap, TileMap inTileMap, int inAmount, float inPerlinNoiseFactor)
         {
-            List<WorldObject> tmpGameObject = _loadGameObjectList(inMap.AssetLibrary.TreeList, inMap.AssetLibrary);
-            _plantElements(inMap, inTileMap, tmpGameObject, inAmount, inPerlinNoiseFactor, 1);
+            List<WorldObject> tmpGameObjectList = _loadGameObjectList(inMap.AssetLibrary.TreeList, inMap.AssetLibrary);
+            _plantElements(inMap, inTileMap, tmpGameObjectList, inAmount, inPerlinNoiseFactor, 1);
         }
 
         public static void PlantStones(GameMapInformation inMap, TileMap inTileMap, int inAmount, float inPerlinNoiseFactor)
         {
-            List<WorldObject> tmpGameObject = _loadGameObjectList(inMap.AssetLibrary.StoneList, inMap.AssetLibrary);
-            _plantElements(inMap, inTileMap, tmpGameObject, inAmount, inPerlinNoiseFactor, 2);
+            List<WorldObject> tmpGameObjectList = _loadGameObjectList(inMap.AssetLibrary.StoneList, inMap.AssetLibrary);
+            _plantElements(inMap, inTileMap, tmpGameObjectList, inAmount, inPerlinNoiseFactor, 2);
         }
 
         private static List<WorldObject> _loadGameObjectList(List<string> inKeyList, AssetLibrary inAssetLibrary)
@@ -30,7 +30,7 @@ namespace HexagonGameProject.Data.Code
             return tmpRetVal;
         }
 
-        private static void _plantElements(GameMapInformation inMap, TileMap inTileMap, List<WorldObject> tmpGameObject, int inAmount, float inPerlinNoiseFactor, int inSeedModifier)
+        private static void _plantElements(GameMapInformation inMap, TileMap inTileMap, List<WorldObject> inGameObjectList, int inAmount, float inPerlinNoiseFactor, int inSeedModifier)
         {
             // Trees and stones use different seed offsets of the map seed, so each gives a
             // repeatable but distinct layout.
@@ -52,12 +52,12 @@ namespace HexagonGameProject.Data.Code
                                     && !_perlinNoiseRandomValue(tmpX, tmpY, tmpRnd, inPerlinNoiseFactor))
                 {
                     // Cloned so each placed object has its own state such as its count.
-                    WorldObject tmpGameObject2 = tmpGameObject[tmpRnd.Next(tmpGameObject.Count)].Clone();
+                    WorldObject tmpWorldObject = inGameObjectList[tmpRnd.Next(inGameObjectList.Count)].Clone();
                     Vector2 tmpPixel = inMap.TileToPixel(new Vector2(tmpX, tmpY));
                     Sprite tmpSprite =
-                        SpriteHelper.CreateSprite((int)tmpPixel.x, (int)tmpPixel.y, tmpGameObject2, inTileMap);
+                        SpriteHelper.CreateSprite((int)tmpPixel.x, (int)tmpPixel.y, tmpWorldObject, inTileMap);
                     tmpTile.ObjectNode = tmpSprite;
-                    tmpTile.GameObject = tmpGameObject2;
+                    tmpTile.GameObject = tmpWorldObject;
                 }
             }
         }

@@ -365,18 +365,18 @@ namespace HexagonGameProject.Data.Code
         private string _getGameStatisticsText()
         {
             // Nations sorted by iron count, highest first; ties are ordered by NationId.
-            var tmpTotalTimeList = this._map.GetNationInformation(inItem => new Tuple<string, int, int>(inItem.NameText, inItem.NationId, inItem.GetIronCount())).OrderByDescending(inItem => inItem.Item3).ThenBy(inItem => inItem.Item2).ToList();
+            var tmpNationIronList = this._map.GetNationInformation(inItem => new Tuple<string, int, int>(inItem.NameText, inItem.NationId, inItem.GetIronCount())).OrderByDescending(inItem => inItem.Item3).ThenBy(inItem => inItem.Item2).ToList();
 
             if (this._winnerNation == null)
             {
                 // The first nation found with more than 9 iron is fixed as winner and never
                 // changes, even if others pass it later.
-                this._winnerNation = tmpTotalTimeList.FirstOrDefault(inItem => inItem.Item3 > 9)?.Item1;
+                this._winnerNation = tmpNationIronList.FirstOrDefault(inItem => inItem.Item3 > 9)?.Item1;
             }
 
             // The winner is matched by display name, so two nations with the same name would both
             // be marked.
-            var tmpUIString = tmpTotalTimeList.Select(inItem => $"[cell]{inItem.Item1}:[/cell][cell]{inItem.Item3}{(this._winnerNation == inItem.Item1 ? " Winner" : "")}[/cell]\n");
+            var tmpUIString = tmpNationIronList.Select(inItem => $"[cell]{inItem.Item1}:[/cell][cell]{inItem.Item3}{(this._winnerNation == inItem.Item1 ? " Winner" : "")}[/cell]\n");
             var tmpText = "[table=2]";
             foreach (var item in tmpUIString)
             {

@@ -7,10 +7,10 @@ namespace HexagonGameProject.Data.Code
     /// </summary>
     public class WorldObjectPositionHelper : PositionHelper<WorldObject>
     {
-        protected override ObjectPositionSaveState CreateObjectPositionSaveState(ObjectWithPosition<WorldObject> tmpEntry)
+        protected override ObjectPositionSaveState CreateObjectPositionSaveState(ObjectWithPosition<WorldObject> inEntry)
         {
-            ObjectPositionSaveState tmpRetval = base.CreateObjectPositionSaveState(tmpEntry);
-            tmpRetval.Count = tmpEntry.Object.Count;
+            ObjectPositionSaveState tmpRetval = base.CreateObjectPositionSaveState(inEntry);
+            tmpRetval.Count = inEntry.Object.Count;
             return tmpRetval;
         }
     }

@@ -58,13 +58,13 @@ namespace HexagonGameProject.Data.Code.Model
             {
                 float position = Mathf.InverseLerp(minY, maxY, y) * RectSize.y;
 
-                Line2D line2 = new Line2D();
-                c.AddChild(line2);
+                Line2D guideLine = new Line2D();
+                c.AddChild(guideLine);
                 // Set the properties of the Line2D node
-                line2.DefaultColor = new Color(0, 0, 1);
-                line2.Width = 1f;
-                line2.AddPoint(new Vector2(0, position));
-                line2.AddPoint(new Vector2(RectSize.x, position));
+                guideLine.DefaultColor = new Color(0, 0, 1);
+                guideLine.Width = 1f;
+                guideLine.AddPoint(new Vector2(0, position));
+                guideLine.AddPoint(new Vector2(RectSize.x, position));
                 y += 10;
             }
         }

@@ -31,22 +31,22 @@ namespace HexagonGameProject.Data.Code.Model.Tutorial
         /// <summary>
         /// Sets up a new tutorial step. Used mainly for manage the tutorial in code
         /// </summary>
-        /// <param name="description">Text displayed in the tutorial interface</param>
+        /// <param name="inDescription">Text displayed in the tutorial interface</param>
         /// <param name="inDataSourceInfo">More details on the data source, for example the building name in case of a building build</param>
         /// <param name="inDataSource">See <see cref="TutorialDataSource"</see> for possible data sources</param>
-        public void AddTutorialStep(String description, String inDataSourceInfo = "",
+        public void AddTutorialStep(String inDescription, String inDataSourceInfo = "",
             TutorialDataSource inDataSource = TutorialDataSource.BuildingBuild)
         {
-            var t = new TutorialStep()
+            var tmpStep = new TutorialStep()
             {
-                Description = description,
+                Description = inDescription,
                 DataSource = inDataSource,
                 DataSourceInfo = inDataSourceInfo
             };
-            _tutorialSteps.Add(t);
+            _tutorialSteps.Add(tmpStep);
             // Initialize runs after Add, so a step that finishes at once can be removed from the
             // list.
-            t.Initialize(this);
+            tmpStep.Initialize(this);
         }
 
         /// <summary>
