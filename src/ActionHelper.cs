@@ -17,10 +17,10 @@ namespace HexagonGameProject.Data.Code
     {
       RemoveLockToken tmpLockToken                       = inBuilding.Map.ItemLockHelper.Lock(inBuilding.GetPlacementPositionForItem(inItemKey), ItemLockEnum.RemoveItemFromPile);
       tmpLockToken.Message                               = "from PickupAndUseItem";
-      return new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.GetPlacementPositionForItem(inItemKey))
-            .Then(new PickUpItemAction((INpcSlime)inNpc, inBuilding.Map, tmpLockToken))
+      return new GoToMapTileAction(inNpc, inBuilding.Map, inBuilding.GetPlacementPositionForItem(inItemKey))
+            .Then(new PickUpItemAction(inNpc, inBuilding.Map, tmpLockToken))
             .Then(new WaitAction(0.5f))
-            .Then(new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.Position))
+            .Then(new GoToMapTileAction(inNpc, inBuilding.Map, inBuilding.Position))
             .Then(new WaitAction(0.2f))
             .Then(new NPCUseItemAction(inNpc, true));
     }
@@ -33,11 +33,11 @@ namespace HexagonGameProject.Data.Code
     {
       RemoveLockToken tmpLockToken                       = inBuilding.Map.ItemLockHelper.Lock(inBuilding.GetPlacementPositionForItem(inItemKey), ItemLockEnum.RemoveItemFromPile);
       tmpLockToken.Message                               = "from PlaceItemOnBuilding";
-      return new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.GetPlacementPositionForItem(inItemKey))
+      return new GoToMapTileAction(inNpc, inBuilding.Map, inBuilding.GetPlacementPositionForItem(inItemKey))
             .Then(new NPCWiggleAnimation(inNpc, 0.6f, 3))
             .Then(new NPCAddItemToBuilding(inNpc, inBuilding, inItemKey, tmpLockToken))
             .Then(new WaitAction(0.5f))
-            .Then(new GoToMapTileAction((INpcSlime)inNpc, inBuilding.Map, inBuilding.Position))
+            .Then(new GoToMapTileAction(inNpc, inBuilding.Map, inBuilding.Position))
             .Then(new WaitAction(0.2f));
     }
   }

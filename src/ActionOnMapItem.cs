@@ -23,7 +23,7 @@ namespace HexagonGameProject.Data.Code
         // Without a drop type it logs and moves on.
         if (tmpCell.GameObject.ItemDrop == null)
         {
-          GameEventHandler.Get().Log(npc.Nation.Name + ",ItemDrop not found als Typ " + (npc as NPCSlime).AssociatedBuilding?.Name);
+          GameEventHandler.Get().Log(npc.Nation.Name + ",ItemDrop not found als Typ " + npc.AssociatedBuilding?.Name);
           return base.Process(inDelta);
         }
         var tmpItemDrop                                  = ObjectLoadHelper.GetItem(tmpCell.GameObject.ItemDrop, npc.Nation);

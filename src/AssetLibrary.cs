@@ -36,8 +36,6 @@ namespace HexagonGameProject.Data.Code
         {
             // Goes through the shared helper, not this instance's cache.
             Dictionary<string, Dictionary<string, string>> tmpDictionary = GameObjectHelper.GetDictionaryFromConfig(inConfigFile, null);
-            ConfigFile tmpFile = new ConfigFile();
-            tmpFile.Load("res://Data/Assets.cfg");
 
             // Repeated Load calls append, so entries can appear twice.
             foreach (string tmpValue in GameObjectHelper.GetStringListFromConfig(tmpDictionary, "assets", "Trees"))

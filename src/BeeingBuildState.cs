@@ -47,7 +47,7 @@ namespace HexagonGameProject.Data.Code
       _buildingTime = inBuildingTime;
       // Build time scales with the global wait multiplier, e.g. 1.5 with multiplier 2 gives 3
       // seconds.
-      _buildingTime *= (float)Settings.Get().WaitMultiplier;
+      _buildingTime *= Settings.Get().WaitMultiplier;
       BuildingMaterialList = inBuildingMaterial;
       _totalItemCount = BuildingMaterialList.Sum(inItem => inItem.MaxCount ?? 0);
       // ToDictionary throws on a repeated name, so each material name may appear only once.
@@ -293,9 +293,7 @@ namespace HexagonGameProject.Data.Code
     /// </summary>
     private static ImageTexture _createImage(Building inBuilding, float inPercent)
     {
-      var tmpImageOriginal                               = new Godot.Image();
-      tmpImageOriginal.Create(inBuilding.BaseTexture.GetWidth(), inBuilding.BaseTexture.GetHeight(), false, Godot.Image.Format.Rgba8);
-      tmpImageOriginal                                   = inBuilding.BaseTexture.GetData();
+      var tmpImageOriginal                               = inBuilding.BaseTexture.GetData();
       tmpImageOriginal.Lock();
       int tmpPixelMaximum                                = inBuilding.BaseTexture.GetWidth() * inBuilding.BaseTexture.GetHeight();
       // Example: 100x100 at 30% done leaves 7000 pixels to hide.

@@ -17,7 +17,7 @@ namespace HexagonGameProject.Data.Code
 			new BuildPressureHelper(_ironMineKey, 10, _sawmillKey, _lumberjackKey) {MinDistToSameBuilding = 9, MaxBuildingCount = 4},
 			new BuildPressureHelper(_smelterKey, 35, _ironMineKey, _quarryKey, _foresterKey) {OtherBuildingsMultiplier = 2, ExistingMultiplier = 12, MaxBuildingCount = 2},
 			new BuildPressureHelper(_toolSmithKey, -25, _ironMineKey) {ExistingMultiplier = 90},
-			new BuildPressureHelper("Temple_small", 15, _ironMineKey, _quarryKey, _foresterKey, _weaponSmithKey) {OtherBuildingsMultiplier = 1, ExistingMultiplier = 20},
+			new BuildPressureHelper(_templeSmallKey, 15, _ironMineKey, _quarryKey, _foresterKey, _weaponSmithKey) {OtherBuildingsMultiplier = 1, ExistingMultiplier = 20},
 			new BuildPressureHelper(_weaponSmithKey, -35, _smelterKey) {ExistingMultiplier = 40},
 			new BuildPressureHelper(_lumberjackKey, 40) {MaxBuildingCount = 4},
 			new BuildPressureHelper(_sawmillKey, 30) {ExistingMultiplier = 35, MaxBuildingCount = 3},

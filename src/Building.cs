@@ -303,7 +303,7 @@ namespace HexagonGameProject.Data.Code
                 if (itemPath != null)
                 {
                     GameAction action = new NPCPorterAction(Map, idlePorter).StartTransportItemToBuilding(
-                        new Tuple<Building, Vector2?, string>(this, (Vector2?)itemPath[itemPath.Count - 1], itemForSearch));
+                        new Tuple<Building, Vector2?, string>(this, itemPath[itemPath.Count - 1], itemForSearch));
 
                     if (action is GoToMapTileAction)
                     {
@@ -627,7 +627,7 @@ namespace HexagonGameProject.Data.Code
 
         public void SetSaveState(BuildingSaveState inSaveState)
         {
-            Position = new Vector2((float)inSaveState.X, (float)inSaveState.Y);
+            Position = new Vector2(inSaveState.X, inSaveState.Y);
             BuildingId = inSaveState.BuildingId;
             IsPaused = inSaveState.IsPaused;
             _isMarkedToDelete = inSaveState.IsMarkedToDelete;

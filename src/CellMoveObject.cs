@@ -95,7 +95,7 @@ namespace HexagonGameProject.Data.Code
                     _npc.UpdateOffset(new Vector2(_npc.Offset.x + tmpMoveX, _npc.Offset.y ));
                     if ((_npc as NPCSlime).DisplaySprite != null)
                     {
-                        (_npc as NPCSlime).TextureMap.SetTextureForMovement((_npc as NPCSlime).DisplaySprite, new Vector2(tmpMoveX, 0));
+                        _npc.TextureMap.SetTextureForMovement((_npc as NPCSlime).DisplaySprite, new Vector2(tmpMoveX, 0));
                     }
                 }
                 else
@@ -130,7 +130,7 @@ namespace HexagonGameProject.Data.Code
             {
                 tmpDiffX *= -1;
             }
-            (_npc as NPCSlime).TextureMap.SetTextureForMovement((_npc as NPCSlime).DisplaySprite, new Vector2(tmpDiffX, 0));
+            _npc.TextureMap.SetTextureForMovement((_npc as NPCSlime).DisplaySprite, new Vector2(tmpDiffX, 0));
             _npc.UpdateOffset(new Vector2(_npc.Offset.x + tmpDiffX, _npc.Offset.y ));
         }
 
@@ -157,7 +157,7 @@ namespace HexagonGameProject.Data.Code
                 if ((_npc as NPCSlime).DisplaySprite != null)
                 {
 
-                    ((_npc as NPCSlime).DisplaySprite as Node2D).ZIndex = SpriteHelper.CalculateZIndex((int)_pixelTarget.x, (int)_pixelTarget.y) + 1;
+                    (_npc as NPCSlime).DisplaySprite.ZIndex = SpriteHelper.CalculateZIndex((int)_pixelTarget.x, (int)_pixelTarget.y) + 1;
 
                     _pixelTarget = _map.TileToPixel(_currentPath[nextPathPos]);
                     _pixelTarget = new Vector2(_pixelTarget.x - _npc.GameObject.OffsetX, _pixelTarget.y - _npc.GameObject.OffsetY);

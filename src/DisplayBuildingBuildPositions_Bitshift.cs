@@ -94,8 +94,8 @@ namespace HexagonGameProject.Data.Code
     public long[] CreateLongHelpArrayForBuildingSurround(int inXStart, int inYStart)
     {
       // A surrounding cell is free only with no item, node, building or game object, and a base
-      // tile other than 0.
-      return CreateLongHelpArray(inXStart, inYStart, _buildingInfo, (inCell) => inCell.ItemStack == null && inCell.ObjectNode == null && inCell.BuildingObject == null && inCell.GameObject == null && inCell.BaseTile != 0);
+      // tile other than None.
+      return CreateLongHelpArray(inXStart, inYStart, _buildingInfo, (inCell) => inCell.ItemStack == null && inCell.ObjectNode == null && inCell.BuildingObject == null && inCell.GameObject == null && inCell.BaseTile != TileEnum.None);
     }
     /// <summary>
     /// 64 columns start fully blocked; only cells inside the map that pass the predicate are
@@ -129,7 +129,7 @@ namespace HexagonGameProject.Data.Code
           {
             int tmpWidthBitOffset                        = tmpHeight - inYStart + tmpWidthRightBorder;
             // Clears only that row's bit in the column.
-            tmpHelpArray[tmpWidth - inXStart + tmpWidthRightBorder] &= ~((long)1 << tmpWidthBitOffset);
+            tmpHelpArray[tmpWidth - inXStart + tmpWidthRightBorder] &= ~(1L << tmpWidthBitOffset);
           }
         }
 

@@ -150,7 +150,7 @@ public class GameMapInformation : ISaveableObject<GameSaveState>
 
         Building lNewBuilding = inNation.AddBuilding(inX, inY, inBuildingType);
         // Only a placement by the host nation clears the pending building selection.
-        if (inNation.NationId == 1)
+        if (inNation.IsHostNation())
         {
             this.BuildingToPlace = null;
         }
@@ -207,7 +207,7 @@ public class GameMapInformation : ISaveableObject<GameSaveState>
 
     public Nation GetHostNation()
     {
-        return _nationList.First(inItem => inItem.NationId == 1);
+        return _nationList.First(inItem => inItem.IsHostNation());
     }
 
     public Nation AddNation()

@@ -217,8 +217,8 @@ namespace HexagonGameProject.Data.Code
                 for (int y = 0; y < inMap.Height; y++)
                 {
                     var tmpCell = inMap.GetCell(x, y);
-                    // Display tile 1 is drawn as an empty cell (-1).
-                    if (tmpCell.DisplayTile == 1)
+                    // The grass display tile is drawn as an empty cell (-1).
+                    if (tmpCell.DisplayTile == (int)TileEnum.Grass)
                     {
                         inWorld.SetCell(x, y, -1);
                     }

@@ -176,8 +176,6 @@ namespace HexagonGameProject.Data.Code
                         _previewBuilding = SpriteHelper.CreateSprite((int)tmpDisplayPosition.x,
                             (int)tmpDisplayPosition.y, tmpBuilding, _gameTileMap);
                         _previewBuilding.SelfModulate = new Color(1, 1, 1, 0.65f);
-                        // Assigns the position to itself, which leaves it unchanged.
-                        _previewBuilding.Position = _previewBuilding.Position;
                     }
                 }
 
@@ -426,7 +424,7 @@ namespace HexagonGameProject.Data.Code
                 // In debug mode, marks the building's tile and every blocked tile with tile id 2.
                 if (Settings.Get().IsDebug)
                 {
-                    GD.Print(new object[] { "Build at: " + inTilePosition });
+                    GD.Print("Build at: " + inTilePosition);
                     _gameTileMap.SetCell((int)inTilePosition.x, (int)inTilePosition.y, 2);
                     foreach (var tmpVector2 in tmpAddedBuilding.BlockedPositionVectorList)
 

@@ -10,7 +10,7 @@ namespace HexagonGameProject.Data.Code {
     }
     
     public override GameAction Process(float inDelta) {
-      GameMapInformation tmpMap = (npc as NPCSlime).Nation.Map;
+      GameMapInformation tmpMap = npc.Nation.Map;
       Item tmpItem = npc.RemoveItem();
       if (!ItemHelper.AddItemToStack(tmpMap.GetCell(npc.CurrentPosition), tmpItem)) {
         GameEventHandler.Get().Log("Item could not be placed");

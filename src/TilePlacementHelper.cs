@@ -54,7 +54,7 @@ namespace HexagonGameProject.Data.Code
             if (inConfiguration.TryGetValue("Mapping", out Dictionary<string, string> tmpMapping))
             {
                 IEnumerable<Tuple<char, int>> tmpMappingTuple = tmpMapping.Select(inItem =>
-                    new Tuple<char, int>(inItem.Key[0], Int32.Parse(inItem.Value.ToString())));
+                    new Tuple<char, int>(inItem.Key[0], Int32.Parse(inItem.Value)));
 
                 List<KeyValuePair<string, string>> tmpTilesDataList = inConfiguration["Tiles"].ToList();
                 foreach (KeyValuePair<string, string> tmpInfo in tmpTilesDataList)

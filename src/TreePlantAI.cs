@@ -48,7 +48,7 @@ namespace HexagonGameProject.Data.Code
 
                 GameTileInformation tmpTile = inMap.GetCell(tmpX, tmpY);
 
-                if (tmpTile.DisplayTile == 1 && tmpTile.CanTraverse()
+                if (tmpTile.DisplayTile == (int)TileEnum.Grass && tmpTile.CanTraverse()
                                     && !_perlinNoiseRandomValue(tmpX, tmpY, tmpRnd, inPerlinNoiseFactor))
                 {
                     // Cloned so each placed object has its own state such as its count.

@@ -7,9 +7,9 @@ namespace HexagonGameProject.Data.Code
         public int Count = 1;
 
         /// <summary>
-        /// Hides the base Clone so the copy keeps its WorldObject type and Count.
+        /// The copy keeps its WorldObject type and Count.
         /// </summary>
-        public new WorldObject Clone()
+        public WorldObject Clone()
         {
             return new WorldObject()
             {
