@@ -536,20 +536,20 @@ namespace HexagonGameProject.Data.Code
                 .Where(inItem => inItem.Item2 > 0)
                 .Select(inItem =>
                 {
-                    int countTmp = inItem.Item2;
+                    int tmpCount = inItem.Item2;
                     if (inItem.Item1.Name == "Beam")
                     {
-                        countTmp = (int)Math.Ceiling((decimal)countTmp / 3);
+                        tmpCount = (int)Math.Ceiling((decimal)tmpCount / 3);
                     }
                     else if (inItem.Item1.Name == "Rock")
                     {
-                        countTmp = (int)Math.Ceiling((decimal)countTmp * 2 / 3) - 1;
+                        tmpCount = (int)Math.Ceiling((decimal)tmpCount * 2 / 3) - 1;
                     }
                     else
                     {
-                        countTmp = (int)Math.Floor((decimal)countTmp / 2);
+                        tmpCount = (int)Math.Floor((decimal)tmpCount / 2);
                     }
-                    return new Tuple<Item, int>(inItem.Item1, countTmp);
+                    return new Tuple<Item, int>(inItem.Item1, tmpCount);
                 });
 
                 foreach (Tuple<Item, int> groupedItem in groupedItemCount)
